@@ -1,0 +1,24 @@
+using System;
+using Boo.Lang;
+using Boo.Lang.Runtime;
+
+[Serializable]
+[UnityEngine.ExecuteInEditMode()]
+public class GlobalScaleInGame : UnityEngine.MonoBehaviour
+{
+    public UnityEngine.Vector3 Scale;
+    public virtual void Awake()
+    {
+        Scale = new UnityEngine.Vector3(1, 1, 1);
+    }
+    public virtual void Update()
+    {
+        UnityEngine.Transform parent = this.transform.parent;
+        this.transform.parent = null;
+        this.transform.localScale = Scale;
+        this.transform.parent = parent;
+    }
+    public virtual void Main()
+    {
+    }
+}

@@ -1,0 +1,19 @@
+using System;
+using Boo.Lang;
+using Boo.Lang.Runtime;
+
+[Serializable]
+public class HAlign : UnityEngine.MonoBehaviour
+{
+    public float Position = 1;
+    public virtual void Awake()
+    {
+        float t = ((this.transform.localPosition.x / 1.3333333f) * Globals.aspect) * Position;
+        UnityEngine.Vector3 position = this.transform.localPosition;
+        position.x = t;
+        this.transform.localPosition = position;
+    }
+    public virtual void Main()
+    {
+    }
+}

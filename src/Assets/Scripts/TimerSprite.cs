@@ -1,0 +1,99 @@
+using System;
+using UnityEngine;
+using Boo.Lang.Runtime;
+using UnityScript.Lang;
+
+[Serializable]
+public class TimerSprite : MonoBehaviour
+{
+    public int spriteID;
+    public int spriteWidth = 32;
+    public int spriteHeight = 32;
+    public int textureWidth = 1024;
+    public int textureHeight = 1024;
+    public Vector2[] uvs = new Vector2[4];
+    public int startFrame = 1;
+    public int endFrame = 7;
+    public bool pingpong;
+    public bool animating;
+    public float framerate = 15;
+    public float pixelWidth;
+    public float pixelHeight;
+    public float destroyDistance = 1;
+    public bool autodestroy;
+    public float EndTime;
+    public float StartTime;
+    private float dt;
+    public int animdir = 1;
+    
+    public TimerSprite()
+    {
+    }
+    public void SetTimer(float time)
+    {
+        EndTime = GameBoard.GameTime + time;
+        StartTime = GameBoard.GameTime;
+    }
+    public float GetTimeLeft()
+    {
+        return EndTime - GameBoard.GameTime;
+    }
+    public void FixedUpdate()
+    {
+        var num = EndTime - StartTime;
+        var num2 = (GameBoard.GameTime - StartTime) / num;
+        var num3 = num2 * 13;
+        SetSprite((int)num3);
+    }
+    public void Start()
+    {
+        pixelWidth = 1f / textureWidth;
+        pixelHeight = 1f / textureHeight;
+        textureWidth = renderer.material.mainTexture.width;
+        textureHeight = renderer.material.mainTexture.height;
+        var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
+        var vertices = mesh.vertices;
+        mesh.uv = uvs;
+        SetSprite(spriteID);
+    }
+    public void MainUpdate()
+    {
+        if (autodestroy)
+            if (Mathf.Abs(Camera.main.transform.position.x - transform.position.x) > destroyDistance || !(Mathf.Abs(Camera.main.transform.position.y - transform.position.y) <= destroyDistance))
+                UnityEngine.Object.Destroy(gameObject);
+        if (!animating) return;
+        dt += Time.deltaTime;
+        if (dt <= 1 / framerate) return;
+        spriteID += animdir;
+        if (pingpong)
+        {
+            if (spriteID == startFrame || spriteID == endFrame)
+                animdir = (-animdir);
+        }
+        else if (spriteID > endFrame)
+            spriteID = startFrame;
+        else if (spriteID < startFrame)
+            spriteID = endFrame;
+        SetSprite(spriteID);
+        dt = 0;
+    }
+    public void SetSprite(int i)
+    {
+        spriteID = i;
+        var num = i;
+        var num2 = i / (textureWidth / spriteWidth);
+        var num3 = num * pixelWidth * spriteWidth % textureWidth;
+        var num4 = num2 * pixelHeight * spriteHeight;
+        var num5 = num3 + spriteWidth * pixelWidth;
+        var num6 = num4 + spriteHeight * pixelHeight;
+        uvs[0] = new Vector2(num3, num4);
+        uvs[1] = new Vector2(num5, num4);
+        uvs[2] = new Vector2(num3, num6);
+        uvs[3] = new Vector2(num5, num6);
+        var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
+        mesh.uv = uvs;
+    }
+    public void Main()
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class LoadSignRotation : MonoBehaviour {
+	
+	public virtual void Start(){
+	}
+	
+	
+	public virtual void Update(){
+	}
+	
+	public virtual void Main(){
+		
+	}
+}

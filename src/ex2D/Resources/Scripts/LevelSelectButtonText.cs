@@ -1,0 +1,19 @@
+using UnityEngine;
+using System;
+
+[System.Serializable]
+public class LevelSelectButtonText : MonoBehaviour
+{
+	public void SetText(int i)
+	{
+		exSpriteFont fonRep;
+		fonRep = (exSpriteFont)GetComponent("exSpriteFont");
+		if(fonRep)
+			fonRep.text = i.ToString();
+	}
+	
+	public void Update()
+	{
+	}
+	public void Main () { }
+}

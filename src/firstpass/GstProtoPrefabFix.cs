@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+public partial class MainGame
+{
+   
+	[NonSerialized]
+    public static GameObject ErrorObject;
+}
