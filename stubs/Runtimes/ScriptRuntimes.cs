@@ -1,0 +1,23 @@
+// Stand-in for the Boo and UnityScript runtimes (Boo.Lang.dll, UnityScript.Lang.dll) that the decompiled
+// UnityScript files call: string concatenation and parseInt.
+using System;
+using System.Globalization;
+
+namespace Boo.Lang.Runtime
+{
+    public static class RuntimeServices
+    {
+        static string Text(object o) => Convert.ToString(o, CultureInfo.InvariantCulture);
+        public static string op_Addition(string lhs, string rhs) => lhs + rhs;
+        public static string op_Addition(string lhs, object rhs) => lhs + Text(rhs);
+        public static string op_Addition(object lhs, string rhs) => Text(lhs) + rhs;
+    }
+}
+
+namespace UnityScript.Lang
+{
+    public static class UnityBuiltins
+    {
+        public static int parseInt(float value) => (int)Math.Floor(value);
+    }
+}
