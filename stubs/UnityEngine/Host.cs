@@ -37,7 +37,14 @@ namespace UnityEngine
             if (parent) { go.transform.parentT = parent; parent.children.Add(go.transform); }
             return go;
         }
-        public static T Add<T>(GameObject go) where T : Component => Attach<T>(go);
+        /// <summary>Adds a component as the scene file would: Unity's serializer leaves no script's public string null.</summary>
+        public static T Add<T>(GameObject go) where T : Component
+        {
+            var c = Attach<T>(go);
+            foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (f.FieldType == typeof(string) && !f.IsNotSerialized && f.GetValue(c) == null) f.SetValue(c, "");
+            return c;
+        }
         internal static T Attach<T>(GameObject go) where T : Component
         {
             var c = Activator.CreateInstance<T>();
@@ -239,19 +246,20 @@ namespace UnityEngine
             if (ReferenceEquals(o, null) || o.destroyed) return;
             if (o is GameObject go)
             {
-                foreach (var t in go.transform.children.ToArray()) DestroyNow(t.gameObject);
-                foreach (var c in go.components.ToArray()) DestroyNow(c);
-                go.transform.parentT?.children.Remove(go.transform);
-                go.destroyed = true;
+                var tr = go.transform;
+                foreach (var t in tr.children.ToArray()) DestroyNow(t.gameObject);
+                foreach (var c in go.components.Skip(1).ToArray()) DestroyNow(c);
+                tr.parentT?.children.Remove(tr);
+                go.destroyed = tr.destroyed = true;
                 objects.Remove(go);
             }
-            else if (o is Component c)
+            else if (o is Component c && !(c is Transform))
             {
                 if (c is MonoBehaviour mb && mb.awoken) Call(mb, "OnDestroy", null, false);
                 c.destroyed = true;
-                if (!(c is Transform) || c.gameObject.destroyed) c.gameObject.components.Remove(c);
+                c.gameObject.components.Remove(c);
             }
-            else o.destroyed = true;
+            else if (!(o is Component)) o.destroyed = true;
         }
 
         internal static Object Copy(Object original, Vector3? position, Quaternion? rotation)
