@@ -49,8 +49,8 @@ public static class Scene
         return root;
     }
 
-    /// <summary>Builds the game's scene and registers the scenes it loads; returns the MainGame script.</summary>
-    public static MainGame Build(string serverUrl = null)
+    /// <summary>Builds the game's scene and registers the scenes it loads; PrideNo asks the game's server at serverUrl.</summary>
+    public static MainGame Build(string serverUrl)
     {
         RegisterScenes();
 
@@ -64,7 +64,7 @@ public static class Scene
 
         Add<Globals>(Host.Create("Globals"));
         var chartBoost = Add<ChartBoostJS>(Host.Create("ChartBoost"));
-        var prideNo = Add<PrideNo>(Host.Create("PrideNo"), p => { p.ChartBoostScript = chartBoost; if (serverUrl != null) p.AnalyticURL = p.InEditorURL = serverUrl; });
+        var prideNo = Add<PrideNo>(Host.Create("PrideNo"), p => { p.ChartBoostScript = chartBoost; p.AnalyticURL = p.InEditorURL = serverUrl; });
 
         var main = Host.Create("MainGame");
         Add<AudioSource>(main);
