@@ -272,6 +272,19 @@ public static class Scene
             var intro = Quad("StartIntro", null, 0, 0, 3);
             UnityEngine.Object.Destroy(intro, 3);
         }
+        if (id == 21)
+            Add<RespondToOKCustom>(Dialog("GameCompleteScreen"), r => r.functionCall = "GameCompleteClosed");
+        if (id == 25)
+        {
+            // The upsell: MainGame waits until its background is closed (OK).
+            Add<OKButton>(Quad("OK", bkg.transform, 0, -0.3f, -0.1f, 0.1f, true));
+            Add<RespondToOKUpsell>(bkg);
+            Add<InGameButton>(Quad("RestoreButton", bkg.transform, 0.2f, -0.3f, -0.1f, 0.1f, true), b => { b.TargetObject = GameObject.Find("IAP"); b.FuncCall = "RestorePurchases"; });
+            Add<LITETag>(Quad("LiteTag", bkg.transform, 0, 0.3f, -0.1f, 0.1f));
+            Add<HDTag>(Quad("HDTag", bkg.transform, 0.1f, 0.3f, -0.1f, 0.1f));
+            Add<DemoOKMove>(Quad("DemoOK", bkg.transform, -0.2f, -0.3f, -0.1f, 0.1f), d => d.movement = new Vector3(0.1f, 0, 0));
+            Add<DestroyMGButton>(Quad("MoreGames", bkg.transform, -0.3f, -0.3f, -0.1f, 0.1f, true));
+        }
         if (id == 22)
         {
             var credits = Dialog("CreditsScreen");

@@ -11,11 +11,12 @@ public static class Play
     public const string NoServer = "http://127.0.0.1:9/GetDemoLevels.php?";
 
     /// <summary>A fresh scene run until the title menu is up.</summary>
-    public static MainGame Title(int width = 1024, int height = 768, string serverUrl = NoServer)
+    public static MainGame Title(int width = 1024, int height = 768, string serverUrl = NoServer, System.Action before = null)
     {
         Host.Reset();
         Host.SetScreen(width, height);
         var game = Scene.Build(serverUrl);
+        before?.Invoke();
         Host.Run(12);
         return game;
     }
@@ -35,6 +36,17 @@ public static class Play
         Until(() => GameBoard.gameStarted);
         Host.Run(1);
         return Board;
+    }
+
+    public static MainGame Main => (MainGame)GameObject.Find("MainGame").GetComponent(typeof(MainGame));
+
+    public static T Get<T>(string name) where T : Component => (T)GameObject.Find(name).GetComponent(typeof(T));
+
+    /// <summary>A tap on the OK button of the named dialog.</summary>
+    public static void Ok(string dialog)
+    {
+        foreach (Transform t in GameObject.Find(dialog).transform)
+            if (t.gameObject.name == "OK") Host.Tap(t.gameObject);
     }
 
     public static GameBoard Board => (GameBoard)MainGame.gameBoard.GetComponent(typeof(GameBoard));

@@ -12,6 +12,12 @@ public class LevelSelectButtonText : MonoBehaviour
 			fonRep.text = i.ToString();
 	}
 	
+	//the level buttons are sent SetValue
+	public void SetValue(int i)
+	{
+		SetText(i);
+	}
+	
 	public void Update()
 	{
 	}
