@@ -70,23 +70,10 @@ public class MenuTests
         Assert.True(Host.Quit);
     }
 
-    static void CompleteLevel(System.Action before = null)
-    {
-        Play.Title(before: before);
-        Play.Main.StartCoroutine(Play.Main.StartGameFrom(201));
-        Play.Until(() => GameBoard.gameStarted);
-        Host.Run(1);
-        Player.TapCell(2, 0);
-        Player.TapCell(2, 1);
-        Play.Until(() => GameObject.Find("LevelComplete(Clone)"));
-        Host.Run(1);
-        Play.Ok("LevelComplete(Clone)");
-    }
-
     [Fact]
     public void LevelCompleteOkGoesBackToTheLevelSelect()
     {
-        CompleteLevel();
+        Play.CompleteLevel();
         Play.Until(() => GameObject.Find("LevelSelect(Clone)"));
         Assert.Null(GameObject.Find("LevelComplete(Clone)"));
         Assert.False(MainGame.inLevelComplete);
@@ -96,7 +83,7 @@ public class MenuTests
     [Fact]
     public void LevelCompleteOkInTheLiteVersionShowsTheUpsell()
     {
-        CompleteLevel(() => Play.Get<Globals>("Globals")._LiteVersion = true);
+        Play.CompleteLevel(() => Play.Get<Globals>("Globals")._LiteVersion = true);
         Play.Until(() => MainGame.BackgroundID == 25);
         Assert.Null(GameObject.Find("LevelSelect(Clone)"));
         Play.NoErrors();

@@ -49,6 +49,20 @@ public static class Play
             if (t.gameObject.name == "OK") Host.Tap(t.gameObject);
     }
 
+    /// <summary>Test level 201 won from a fresh title, then the OK of its summary tapped.</summary>
+    public static void CompleteLevel(System.Action before = null)
+    {
+        Title(before: before);
+        Main.StartCoroutine(Main.StartGameFrom(201));
+        Until(() => GameBoard.gameStarted);
+        Host.Run(1);
+        Player.TapCell(2, 0);
+        Player.TapCell(2, 1);
+        Until(() => GameObject.Find("LevelComplete(Clone)"));
+        Host.Run(1);
+        Ok("LevelComplete(Clone)");
+    }
+
     public static GameBoard Board => (GameBoard)MainGame.gameBoard.GetComponent(typeof(GameBoard));
 
     public static void Until(System.Func<bool> done, float seconds = 30)
@@ -57,7 +71,7 @@ public static class Play
         Assert.True(done(), "waited " + seconds + " s");
     }
 
-    public static void NoErrors() => Assert.Empty(Host.Errors);
+    public static void NoErrors() => Assert.True(Host.Errors.Count == 0, string.Join("\n", Host.Errors));
 
     public static bool Logged(string start) => Host.Log.Any(l => l.StartsWith(start));
 }
