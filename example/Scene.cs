@@ -81,6 +81,7 @@ public static class Scene
         string[] pauseCalls = { "ResumeGame", "Restart", "ViewInstructions", "ViewOptions", "Quit" };
         for (int i = 0; i < pauseCalls.Length; i++)
             Add<SlideInOut>(Button(pauseCalls[i] + "Button", pause.transform, 0.5f, 0.8f - i * 0.15f, 4, pauseCalls[i]));
+        Add<ClickOnEscapePressed>(GameObject.Find("ResumeGameButton"));
 
         var levelComplete = Dialog("LevelComplete");
         var lcSlider = Add<SlideInOut>(levelComplete);
@@ -123,6 +124,41 @@ public static class Scene
     }
 
     static GameObject Prefab(GameObject go) => Host.Prefab(go);
+
+    /// <summary>The splash the game starts with (IntroScreenScript): it loads "damo", the bouncing logo
+    /// (MainIntroScript), which loads "level2", the game's scene built by Build.</summary>
+    public static IntroScreenScript Intro(string serverUrl)
+    {
+        Host.Register("level2", () => Build(serverUrl));
+        Host.Register("damo", () =>
+        {
+            var cam = Host.Create("LoadCam");
+            cam.transform.position = new Vector3(0.5f, 0.5f, -10);
+            Add<Camera>(cam);
+            Add<Fader>(cam, f => f.FaderGO = Quad("Fader", cam.transform, 0, 0, 1));
+            var loading = Quad("LoadingScreen");
+            Add<DontDestroyOnLoad>(loading);
+            var logo = Quad("Logo", null, 0.5f, 0.5f, 5);
+            Add<AudioSource>(logo);
+            Add<MainIntroScript>(logo, m => { m.cam = cam; m.LoadingScreen = Prefab(loading); m.boomsound = new AudioClip(); m.endSound = new AudioClip(); });
+        });
+        Add<Camera>(Host.Create("SplashCam"));
+        var splash = Host.Create("Splash");
+        Add<AudioSource>(splash);
+        Add<DontDestroyOnLoad>(splash);
+        var loadingSign = Quad("LoadingSign", splash.transform);
+        return Add<IntroScreenScript>(splash, i =>
+        {
+            i.GraphicObject = Quad("SplashGraphic", splash.transform);
+            i.Root = i.GraphicObject;
+            i.LoadingScreen = loadingSign;
+            i.theTexture = new Texture2D();
+            i.HomeURL = "games.example";
+            i.serverURL = "cdn.games.example";
+            i.secureURL = "secure.games.example";
+            i.FakeUrl = "file:///";
+        });
+    }
 
     static GameObject LevelSelect()
     {

@@ -177,7 +177,11 @@ namespace UnityEngine
         {
             request = client.GetStringAsync(url);
         }
-        internal bool isDone => request.IsCompleted;
+        // Frames here take no real time: a frame that waits on a request lasts until it is answered.
+        internal bool isDone
+        {
+            get { try { request.Wait(TimeSpan.FromSeconds(10)); } catch (AggregateException) { } return request.IsCompleted; }
+        }
         public string text => request.IsCompletedSuccessfully ? request.Result : "";
         public string error => request.IsFaulted ? request.Exception.GetBaseException().Message : request.IsCanceled ? "timed out" : null;
     }

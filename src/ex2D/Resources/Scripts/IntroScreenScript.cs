@@ -50,6 +50,7 @@ public class IntroScreenScript : MonoBehaviour
 	
 	public void ProcessLoading()
 	{
+		load = LoadingScreen;
 		if(!isPirated)
 			Application.LoadLevel("damo");
 	}
