@@ -75,32 +75,21 @@ public class StoreTests
         Play.NoErrors();
     }
 
-    [Fact]
-    public void TheFullVersionOwnsEverythingAndHidesWhatItNeedsNot()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void WhatIsOwnedFollowsTheVersion(bool lite)
     {
-        Play.Title();
-        Assert.True(IAP.productOwned.All(owned => owned));
-        Assert.True(IAP.PurchasesHaveBeenMade());
+        Play.Title(before: () => Play.Get<Globals>("Globals")._LiteVersion = lite);
+        Assert.Equal(!lite, IAP.productOwned.All(owned => owned));
+        Assert.Equal(lite, !IAP.productOwned.Any(owned => owned));
+        Assert.Equal(!lite, IAP.PurchasesHaveBeenMade());
         Play.Main.ShowUpsell();
         Play.Until(() => GameObject.Find("LiteTag"));
         Host.Run(1);
-        Assert.Equal(-1000, GameObject.Find("LiteTag").transform.position.y);
-        Assert.Null(GameObject.Find("MoreGames"));
-        Assert.Equal(-0.2f, GameObject.Find("DemoOK").transform.localPosition.x, 3);
-    }
-
-    [Fact]
-    public void TheLiteVersionOwnsNothing()
-    {
-        Play.Title(before: () => Play.Get<Globals>("Globals")._LiteVersion = true);
-        Assert.False(IAP.productOwned.Any(owned => owned));
-        Assert.False(IAP.PurchasesHaveBeenMade());
-        Play.Main.ShowUpsell();
-        Play.Until(() => GameObject.Find("LiteTag"));
-        Host.Run(1);
-        Assert.NotEqual(-1000, GameObject.Find("LiteTag").transform.position.y);
-        Assert.True(GameObject.Find("MoreGames"));
-        Assert.Equal(-0.1f, GameObject.Find("DemoOK").transform.localPosition.x, 3);
+        Assert.Equal(!lite, GameObject.Find("LiteTag").transform.position.y == -1000);
+        Assert.Equal(lite, (bool)GameObject.Find("MoreGames"));
+        Assert.Equal(lite ? -0.1f : -0.2f, GameObject.Find("DemoOK").transform.localPosition.x, 3);
     }
 
     [Fact]

@@ -24,7 +24,6 @@ public class SpriteManager : MonoBehaviour
 {
     public Material material;
     internal List<Sprite> sprites = new List<Sprite>();
-    internal int redraws;
 
     public Sprite AddSprite(GameObject client, float width, float height, int leftPixelX, int bottomPixelY, int pixelWidth, int pixelHeight, bool billboarded)
     {
@@ -34,7 +33,8 @@ public class SpriteManager : MonoBehaviour
         return sprite;
     }
 
-    public void UpdateTick() { sprites.RemoveAll(s => !s.client); redraws++; }
+    // The redraw: sprites whose client object is gone are dropped.
+    public void UpdateTick() { sprites.RemoveAll(s => !s.client); }
 }
 
 public class LinkedSpriteManager : SpriteManager { }

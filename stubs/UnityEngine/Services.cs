@@ -53,7 +53,7 @@ namespace UnityEngine
             float best = float.MaxValue;
             foreach (Collider c in Host.Live().Where(c => c is Collider))
             {
-                Vector3 lo = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), hi = -lo;
+                Vector3 lo = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue), hi = lo * -1;
                 for (int i = 0; i < 8; i++)
                 {
                     var p = c.transform.TransformPoint(new Vector3((i & 1) - .5f, (i >> 1 & 1) - .5f, (i >> 2 & 1) - .5f));
