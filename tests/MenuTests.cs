@@ -49,6 +49,21 @@ public class MenuTests
     }
 
     [Fact]
+    public void OnlyTheFirstLevelButtonTappedStartsItsLevel()
+    {
+        Play.Title(before: () => PlayerPrefs.SetInt("LevelReached", 3));
+        Tap("PlayButton");
+        Host.Run(3);
+        var second = Player.LevelButton(2);
+        Host.Tap(Player.LevelButton(3));
+        Host.Run(0.6f);
+        Host.Tap(second);
+        Play.Until(() => GameBoard.gameStarted);
+        Assert.Equal(3, GameBoard.level);
+        Assert.Equal(1, Host.Log.Count(l => l.StartsWith("Goals: Match")));
+    }
+
+    [Fact]
     public void EscapeLeavesTheLevelSelectForTheTitle()
     {
         Play.Title();
@@ -143,6 +158,24 @@ public class MenuTests
         Assert.False(MusicScript.staticAudio.isPlaying);
         Play.Ok("OptionsScreen");
         Play.Until(() => MainGame.BackgroundID == 20 && !MainGame.isInDialog());
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void OptionsFromThePauseMenuReturnDimmedUnderIt()
+    {
+        Play.Level(201);
+        int levelBackground = MainGame.BackgroundID;
+        Host.PressKey("escape");
+        Host.Run(2);
+        Tap("ViewOptionsButton");
+        Play.Until(() => GameObject.Find("OptionsScreen"));
+        Host.Run(1);
+        Play.Ok("OptionsScreen");
+        Play.Until(() => !MainGame.isInDialog() || MainGame.BackgroundID == levelBackground && Play.Get<Fader>("Main Camera").TargetAlpha == 0.25f);
+        Assert.Equal(levelBackground, MainGame.BackgroundID);
+        Assert.Equal(0.25f, Play.Get<Fader>("Main Camera").TargetAlpha);
+        Assert.True(MainGame.inPauseMenu);
         Play.NoErrors();
     }
 

@@ -29,6 +29,11 @@ public class PlayTests
         Play.Until(() => GameObject.Find("LevelComplete(Clone)"));
         var summary = (LevelCompleteManager)GameObject.Find("LevelComplete(Clone)").GetComponent(typeof(LevelCompleteManager));
         Assert.Equal("Level 201 Completed", summary.Title.text);
+        Assert.Matches(@"^0:0\d$", summary.TimeTaken.text);
+        Assert.Matches(@"^1:\d\d \(\+\d+\)$", summary.Remaining.text);
+        Assert.True(int.Parse(summary.LevelScore.text) > int.Parse(Player.Counter("Score")));   // with the time bonus
+        Assert.Equal("3", summary.ItemsMatched.text);
+        Assert.Equal("0", summary.Matched4.text);
         Assert.Equal(202, PlayerPrefs.GetInt("LevelReached"));
         Play.NoErrors();
     }
