@@ -6,7 +6,8 @@ public class BootTests
     [Fact]
     public void LandscapeTabletScreen()
     {
-        Play.Title(1024, 768);
+        Play.Title(1024, 768, before: () => Play.Get<Globals>("Globals").UseResourceFileConfig = true);
+        Assert.True(Play.Logged("HD BUILD!!!!"));
         Assert.True(Globals.isTablet);
         Assert.Equal(1.3333f, Globals.aspect, 3);
         Assert.False(Globals.rotateCamera);

@@ -191,6 +191,10 @@ public class MenuTests
         Host.Run(1);
         Assert.False(GameBoard.gamePaused);
         Assert.False(MainGame.inPauseMenu);
+        Host.HoldKey(KeyCode.Menu, true);
+        Host.Step(1 / 30f);
+        Host.HoldKey(KeyCode.Menu, false);
+        Assert.True(MainGame.inPauseMenu);
         Play.NoErrors();
     }
 

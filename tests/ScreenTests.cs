@@ -112,7 +112,7 @@ public class ButtonTests
     }
 
     [Fact]
-    public void AnInGameButtonCallsMainGameOnceWhenSingleClick()
+    public void AnInGameButtonCallsMainGameOnceWhenSingleClickAndATouchTaps()
     {
         Play.Title();
         var button = Host.Add<InGameButton>(Button("Once"));
@@ -122,9 +122,15 @@ public class ButtonTests
         int clicks = MainGame._audioContext.oneShots;
         Host.Tap(button.gameObject);
         Host.Run(1.5f);
-        Host.Tap(button.gameObject);
+        var touch = Host.ScreenPoint(button.transform.position);
+        Host.Touch(touch.x, touch.y, TouchPhase.Began);
         Host.Run(1.5f);
         Assert.Equal(clicks + 1, MainGame._audioContext.oneShots);
+        button.SingleClick = false;
+        button.lastClicked = 0;
+        Host.Touch(touch.x, touch.y, TouchPhase.Began);
+        Host.Run(1.5f);
+        Assert.Equal(clicks + 2, MainGame._audioContext.oneShots);
     }
 
     [Fact]
