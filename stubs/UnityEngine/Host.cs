@@ -42,7 +42,7 @@ namespace UnityEngine
         {
             var c = Attach<T>(go);
             foreach (var f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public))
-                if (f.FieldType == typeof(string) && !f.IsNotSerialized && f.GetValue(c) == null) f.SetValue(c, "");
+                if (f.FieldType == typeof(string) && !f.IsDefined(typeof(NonSerializedAttribute)) && f.GetValue(c) == null) f.SetValue(c, "");
             return c;
         }
         internal static T Attach<T>(GameObject go) where T : Component
@@ -301,12 +301,11 @@ namespace UnityEngine
         {
             for (var t = from.GetType(); t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (t.Namespace == "UnityEngine" || t.Assembly != typeof(Host).Assembly || (f.IsPublic && !f.IsNotSerialized) || IsStandIn(t))
+                    if (t.Namespace == "UnityEngine" || (f.IsPublic && !f.IsDefined(typeof(NonSerializedAttribute))))
                         f.SetValue(to, Remap(f.GetValue(from), map));
             if (to is Renderer r) r.owned = false;
+            if (to is MeshFilter mf && mf.m) mf.m = new Mesh { vertices = mf.m.vertices, uv = mf.m.uv };
         }
-
-        static bool IsStandIn(Type t) => t.Name == "SpriteManager" || t.Name == "LinkedSpriteManager" || t.Name == "exSpriteFont";
 
         static object Remap(object value, Dictionary<Object, Object> map)
         {
