@@ -10,7 +10,6 @@ public static class Program
     {
         int level = args.Length > 0 ? int.Parse(args[0]) : 1;
         Host.Reset();
-        Host.Echo = true;
         using var server = new GameServer(5, 11);
         Scene.Build(server.Url);
         if (level > 1) PlayerPrefs.SetInt("LevelReached", level);   // a saved game that has reached the level

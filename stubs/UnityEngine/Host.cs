@@ -21,14 +21,12 @@ namespace UnityEngine
         static int frame;
         static float fixedTime;
         internal static List<string> log = new List<string>(), openedURLs = new List<string>();
-        internal static bool quit, echo;
+        internal static bool quit;
 
         public static IReadOnlyList<string> Log => log;
         public static List<string> Errors { get; } = new List<string>();
         public static IReadOnlyList<string> OpenedURLs => openedURLs;
         public static bool Quit => quit;
-        /// <summary>Print each Debug.Log line to standard output as it is written.</summary>
-        public static bool Echo { get => echo; set => echo = value; }
 
         // ---- building the scene (what Unity's scene and prefab files hold) ----
         public static GameObject Create(string name, Transform parent = null)
@@ -322,7 +320,7 @@ namespace UnityEngine
         {
             Errors.Add(message);
             log.Add("ERROR: " + message);
-            if (echo) Console.WriteLine("ERROR: " + message);
+            Console.WriteLine("ERROR: " + message);
         }
         internal static void Error(Exception e) => Error((e is TargetInvocationException t ? t.InnerException : e).ToString());
 

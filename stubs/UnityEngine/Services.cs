@@ -165,7 +165,7 @@ namespace UnityEngine
         {
             var line = message?.ToString() ?? "Null";
             Host.log.Add(line);
-            if (Host.echo) Console.WriteLine(line);
+            Console.WriteLine(line);
         }
     }
 
