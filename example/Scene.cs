@@ -325,6 +325,8 @@ public static class Scene
         {
             var credits = Dialog("CreditsScreen");
             Add<CreditScroller>(credits, c => c.scrollSpeed = 0.1f);
+            Add<TextMesh>(credits);
+            Add<CreditsScript>(credits);
             Add<RespondToOKCustom>(credits, r => r.functionCall = "CreditsClosed");
         }
         if (id == 23)

@@ -138,6 +138,7 @@ public class MenuTests
         float y = GameObject.Find("CreditsScreen").transform.position.y;
         Host.Run(1);
         Assert.True(GameObject.Find("CreditsScreen").transform.position.y > y);
+        Assert.StartsWith("Producer/Designer:", Play.Get<TextMesh>("CreditsScreen").text);
         Play.Ok("CreditsScreen");
         Play.Until(() => MainGame.BackgroundID == 20 && !MainGame.isInDialog());
         Play.NoErrors();

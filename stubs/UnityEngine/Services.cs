@@ -17,8 +17,8 @@ namespace UnityEngine
         public static float timeScale { get; set; } = 1;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public enum KeyCode { None, Space, J, M, N, T, LeftAlt, RightAlt, Menu }
+    public enum TouchPhase { Began, Ended }
+    public enum KeyCode { Space, J, M, N, T, LeftAlt, RightAlt, Menu }
 
     public struct Touch
     {
