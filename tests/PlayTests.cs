@@ -43,6 +43,11 @@ public class PlayTests
     {
         Play.Level(202);
         Assert.Equal(1, GoalsLogged());
+        Assert.Matches("^0:0[0-3]$", Player.Counter("Time"));
+        int sounds = MainGame._audioContext.oneShots;
+        Host.Run(1.1f);
+        Assert.True(MainGame._audioContext.oneShots > sounds);   // a beep in the last ten seconds
+        Assert.True(((Timer)GameObject.Find("Timer").GetComponent(typeof(Timer))).spriteID > 0);
         Play.Until(() => GameBoard.TimeUp || GameBoard.GameOver);
         Play.Until(() => GoalsLogged() == 2);
         Play.Until(() => GameBoard.gameStarted && !GameBoard.levelcleared && !GameBoard.LevelLoading);
