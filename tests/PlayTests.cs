@@ -22,6 +22,24 @@ public class PlayTests
     }
 
     [Fact]
+    public void APhonePlaysTheSmallLevelsOnItsTurnedScreen()
+    {
+        Play.Title(480, 800);
+        Host.Tap(GameObject.Find("PlayButton"));
+        Host.Run(3);
+        Host.Tap(Player.LevelButton(1));
+        Play.Until(() => GameBoard.gameStarted);
+        Host.Run(1);
+        while (HintManager.GlobalHintObject) { Host.Tap(HintManager.GlobalHintObject); Host.Run(1); }
+        Assert.True(Play.Logged("Loading normal small-screen levels."));
+        Assert.Equal(7, (int)GameBoard.loadedWidth);
+        Assert.True(Player.Swap());
+        Host.Run(2);
+        Assert.NotEqual("0", Player.Counter("Score"));
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void MeetingTheGoalsCompletesTheLevel()
     {
         Play.Level(201);
