@@ -20,6 +20,13 @@ public static class Scene
         return go;
     }
 
+    static GameObject Message(string name)
+    {
+        var dialog = Dialog(name);
+        Add<RespondToOKCustom>(dialog);
+        return Prefab(dialog);
+    }
+
     static T Add<T>(GameObject go, Action<T> set = null) where T : Component
     {
         var c = Host.Add<T>(go);
@@ -41,7 +48,7 @@ public static class Scene
         return go;
     }
 
-    // A dialog whose OK button tells its root (OnOKClicked), which closes it.
+    // A dialog whose OK button tells its root (OnOKClicked); Message adds the script that closes it.
     public static GameObject Dialog(string name, Transform parent = null)
     {
         var root = Quad(name, parent, 0, 0, 0, 0.5f);
@@ -55,7 +62,7 @@ public static class Scene
         RegisterScenes();
 
         var camera = Host.Create("Main Camera");
-        camera.transform.position = new Vector3(-4.5f, 0.5f, 0);
+        camera.transform.position = new Vector3(-4.5f, 0.5f, -30);   // dialogs come up at its z + 30, in front of the rest
         Add<Camera>(camera);
         Add<AudioSource>(camera);
         Add<GUIChecks>(camera);
@@ -69,7 +76,7 @@ public static class Scene
         var main = Host.Create("MainGame");
         Add<AudioSource>(main);
         var game = Add<MainGame>(main);
-        Add<IAP>(Host.Create("IAP"), iap => { iap.mainGame = game; iap.RestoreSuccess = Prefab(Dialog("RestoreSuccess")); iap.RestoreFail = Prefab(Dialog("RestoreFail")); });
+        Add<IAP>(Host.Create("IAP"), iap => { iap.mainGame = game; iap.RestoreSuccess = Message("RestoreSuccess"); iap.RestoreFail = Message("RestoreFail"); });
 
         // title menu
         Button("PlayButton", null, -4.5f, 0.45f, 5, "StartGame");
@@ -110,8 +117,8 @@ public static class Scene
         game.LevelComplete = Prefab(levelComplete);
         game.HelpObject = Prefab(help);
         game.PauseMenu = pause;
-        game.PaySuccess = Prefab(Dialog("PaySuccess"));
-        game.PayFail = Prefab(Dialog("PayFail"));
+        game.PaySuccess = Message("PaySuccess");
+        game.PayFail = Message("PayFail");
         game.WaitObject = Quad("Wait", camera.transform, 0, 0, 2, 0.2f);
         game.ChartBoostScript = chartBoost;
         game.prideNo = prideNo;

@@ -60,6 +60,8 @@ public class StoreTests
         Iap.SimPass = true;
         Host.Run(0.5f);
         Play.Ok("PaySuccess(Clone)");
+        Host.Run(1);
+        Assert.Null(GameObject.Find("PaySuccess(Clone)"));
         Play.Until(() => MainGame.BackgroundID == 20);
         Play.NoErrors();
     }
