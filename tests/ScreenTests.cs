@@ -56,7 +56,7 @@ public class IntroTests
     }
 
     [Fact]
-    public void TheFaderDimsFadesAndForces()
+    public void TheFaderDimsBrightensAndFades()
     {
         Play.Title();
         var fader = Play.Get<Fader>("Main Camera");
