@@ -187,7 +187,7 @@ namespace UnityEngine
         {
             var co = new Coroutine { owner = owner };
             if (routine == null) { co.done = true; return co; }
-            co.stack.Push(routine);
+            co.routine = routine;
             routines.Add(co);
             Advance(co);
             return co;
@@ -206,19 +206,13 @@ namespace UnityEngine
             while (true)
             {
                 if (!co.owner || !co.owner.gameObject) { Finish(co); return; }
-                var e = co.stack.Peek();
+                var e = co.routine;
                 bool moved;
                 try { moved = e.MoveNext(); }
                 catch (Exception ex) { Error(ex); Finish(co); return; }
-                if (!moved)
-                {
-                    co.stack.Pop();
-                    if (co.stack.Count == 0) { Finish(co); return; }
-                    continue;
-                }
+                if (!moved) { Finish(co); return; }
                 var current = e.Current;
                 if (current is AsyncOperation || current is Coroutine { done: true }) continue;
-                if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitOn = current;
                 co.frame = frame;
                 if (current is WaitForSeconds w) co.resumeAt = Time.now + w.seconds;

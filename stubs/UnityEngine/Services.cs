@@ -104,7 +104,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal Stack<System.Collections.IEnumerator> stack = new Stack<System.Collections.IEnumerator>();
+        internal System.Collections.IEnumerator routine;
         internal bool done;
         internal object waitOn;
         internal float resumeAt;
