@@ -42,8 +42,8 @@ public static class Player
     {
         foreach (Transform t in GameObject.Find("Map").transform)
         {
-            var button = (LevelSelectButton)t.GetComponent(typeof(LevelSelectButton));
-            if (button && button.value == level) return t.gameObject;
+            var number = (exSpriteFont)t.GetComponent(typeof(exSpriteFont));
+            if (number && number.text == level.ToString()) return t.gameObject;
         }
         return null;
     }

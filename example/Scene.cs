@@ -49,10 +49,10 @@ public static class Scene
     }
 
     // A dialog whose OK button tells its root (OnOKClicked); Message adds the script that closes it.
-    public static GameObject Dialog(string name, Transform parent = null)
+    public static GameObject Dialog(string name, Transform parent = null, float okY = -0.3f)
     {
         var root = Quad(name, parent, 0, 0, 0, 0.5f);
-        Add<OKButton>(Quad("OK", root.transform, 0, -0.3f, -0.1f, 0.3f, true));
+        Add<OKButton>(Quad("OK", root.transform, 0, okY, -0.1f, 0.3f, true));
         return root;
     }
 
@@ -90,7 +90,7 @@ public static class Scene
             Add<SlideInOut>(Button(pauseCalls[i] + "Button", pause.transform, 0.5f, 0.8f - i * 0.15f, 4, pauseCalls[i]));
         Add<ClickOnEscapePressed>(GameObject.Find("ResumeGameButton"));
 
-        var levelComplete = Dialog("LevelComplete");
+        var levelComplete = Dialog("LevelComplete", null, 0.5f);   // MainGame puts its root at the screen's foot
         var lcSlider = Add<SlideInOut>(levelComplete);
         Add<LevelCompletedScript>(levelComplete, s => s.Slider = lcSlider);
         Add<LevelCompleteManager>(levelComplete, m =>
@@ -170,10 +170,10 @@ public static class Scene
     static GameObject LevelSelect()
     {
         var root = Host.Create("LevelSelect");
-        GameObject LevelButton(string name)
+        GameObject LevelButton(string name, bool reached = true)
         {
-            var b = Quad(name, null, 0, 0, 0, 1, true);
-            Add<LevelSelectButton>(b);
+            var b = Quad(name, null, 0, 0, 0, 1, reached);
+            if (reached) Add<LevelSelectButton>(b);   // a locked level's button shows its number and takes no tap
             Add<LevelSelectButtonText>(b);
             Add<exSpriteFont>(b);
             return Prefab(b);
@@ -182,8 +182,8 @@ public static class Scene
         {
             l.prefab = LevelButton("Visited");
             l.prefabSpecial = LevelButton("VisitedSpecial");
-            l.prefabunvisited = LevelButton("Unvisited");
-            l.prefabunvisitedSpecial = LevelButton("UnvisitedSpecial");
+            l.prefabunvisited = LevelButton("Unvisited", false);
+            l.prefabunvisitedSpecial = LevelButton("UnvisitedSpecial", false);
             l.SparklePrefab = Prefab(Quad("Sparkle"));
             l.bkg = Quad("Map", root.transform, 0, 0, 1);
             l.LevelText = Add<exSpriteFont>(Quad("LevelText", root.transform, 0, 0.4f));
@@ -195,6 +195,8 @@ public static class Scene
     {
         var root = Host.Create(name);
         var board = Add<GameBoard>(root);
+        foreach (var f in typeof(GameBoard).GetFields())
+            if (f.FieldType == typeof(AudioClip)) f.SetValue(board, new AudioClip());
         var t = root.transform;
         board.boardObject = Quad("Board", t, 0.5f, 0.5f, 11);
         Add<SlideInOut>(Host.Create("GameBoardSlider", t), s => s.StartHidden = false);
@@ -271,7 +273,7 @@ public static class Scene
 
     static GameObject HintObject()
     {
-        var root = Quad("HintObject", null, 0.5f, 0.5f, 4.8f, 1, true);
+        var root = Quad("HintObject", null, 0.5f, -10, 4.8f, 1, true);   // off the board until HintManager shows it
         Add<HintManager>(root, h =>
         {
             h.RootObject = Quad("HintRoot", root.transform);
@@ -316,7 +318,7 @@ public static class Scene
             UnityEngine.Object.Destroy(intro, 3);
         }
         if (id == 21)
-            Add<RespondToOKCustom>(Dialog("GameCompleteScreen"), r => r.functionCall = "GameCompleteClosed");
+            Add<RespondToOKCustom>(Dialog("GameCompleteScreen", bkg.transform), r => r.functionCall = "GameCompleteClosed");
         if (id == 25)
         {
             // The upsell: MainGame waits until its background is closed (OK).
@@ -326,19 +328,23 @@ public static class Scene
             Add<LITETag>(Quad("LiteTag", bkg.transform, 0, 0.3f, -0.1f, 0.1f));
             Add<HDTag>(Quad("HDTag", bkg.transform, 0.1f, 0.3f, -0.1f, 0.1f));
             Add<DemoOKMove>(Quad("DemoOK", bkg.transform, -0.2f, -0.3f, -0.1f, 0.1f), d => d.movement = new Vector3(0.1f, 0, 0));
-            Add<DestroyMGButton>(Quad("MoreGames", bkg.transform, -0.3f, -0.3f, -0.1f, 0.1f, true));
+            var moreGames = Quad("MoreGames", bkg.transform, -0.3f, -0.3f, -0.1f, 0.1f, true);
+            Add<DestroyMGButton>(moreGames);
+            Add<InGameButton>(moreGames, b => b.FuncCall = "ViewMoreGames");
         }
         if (id == 22)
         {
-            var credits = Dialog("CreditsScreen");
-            Add<CreditScroller>(credits, c => c.scrollSpeed = 0.1f);
-            Add<TextMesh>(credits);
-            Add<CreditsScript>(credits);
+            // The credits' text scrolls; their OK stays on the screen.
+            var credits = Dialog("CreditsScreen", bkg.transform);
+            var text = Quad("CreditsText", credits.transform);
+            Add<CreditScroller>(text, c => c.scrollSpeed = 0.1f);
+            Add<TextMesh>(text);
+            Add<CreditsScript>(text);
             Add<RespondToOKCustom>(credits, r => r.functionCall = "CreditsClosed");
         }
         if (id == 23)
         {
-            var options = Dialog("OptionsScreen");
+            var options = Dialog("OptionsScreen", bkg.transform);
             Add<RespondToOK>(options);
             string[] prefs = { "MusicEnabled", "SFXEnabled", "TipsEnabled", "TimedMode", "TabletEnabled" };
             string[] calls = { "ToggleMusic", "ToggleSFX", "ToggleTips", "ToggleTimed", "ToggleTablet" };

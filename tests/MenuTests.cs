@@ -37,14 +37,19 @@ public class MenuTests
         Tap("PlayButton");
         Host.Run(3);
         Assert.Equal(19, MainGame.BackgroundID);
-        var buttons = GameObject.Find("Map").transform.Cast<Transform>().Where(t => t.GetComponent(typeof(LevelSelectButton))).ToList();
+        var buttons = GameObject.Find("Map").transform.Cast<Transform>().Where(t => t.GetComponent(typeof(LevelSelectButtonText))).ToList();
         Assert.Equal(100, buttons.Count);
+        Assert.Equal(3, buttons.Count(t => t.GetComponent(typeof(LevelSelectButton))));
         Assert.Equal("3", ((exSpriteFont)Player.LevelButton(3).GetComponent(typeof(exSpriteFont))).text);
         Assert.Equal("Level 3", Play.Get<exSpriteFont>("LevelText").text);
         Assert.True(Play.Get<LevselectGenerate>("LevelSelect(Clone)").Sparkle);
         var pulse = Player.LevelButton(3).transform.localScale.x;
         Host.Run(0.1f);
         Assert.NotEqual(pulse, Player.LevelButton(3).transform.localScale.x);
+        Host.Tap(Player.LevelButton(4));   // locked
+        Host.Run(2);
+        Assert.False(MainGame.alreadystarted);
+        Assert.Equal(19, MainGame.BackgroundID);
         Play.NoErrors();
     }
 
@@ -135,27 +140,30 @@ public class MenuTests
         Tap("CreditsButton");
         Play.Until(() => GameObject.Find("CreditsScreen"));
         Assert.Equal(22, MainGame.BackgroundID);
-        float y = GameObject.Find("CreditsScreen").transform.position.y;
-        Host.Run(1);
-        Assert.True(GameObject.Find("CreditsScreen").transform.position.y > y);
-        Assert.StartsWith("Producer/Designer:", Play.Get<TextMesh>("CreditsScreen").text);
+        float y = GameObject.Find("CreditsText").transform.position.y;
+        Host.Run(7);
+        Assert.True(GameObject.Find("CreditsText").transform.position.y > y);
+        Assert.StartsWith("Producer/Designer:", Play.Get<TextMesh>("CreditsText").text);
         Play.Ok("CreditsScreen");
         Play.Until(() => MainGame.BackgroundID == 20 && !MainGame.isInDialog());
         Play.NoErrors();
     }
 
     [Fact]
-    public void AnOptionToggleIsSavedAndApplied()
+    public void OptionTogglesAreSavedAndApplied()
     {
         Play.Title();
         Tap("OptionsButton");
         Play.Until(() => GameObject.Find("OptionsScreen"));
         Host.Run(1);
         Assert.Equal(23, MainGame.BackgroundID);
-        Tap("MusicEnabledToggle");
-        Host.Run(0.5f);
-        Assert.Equal(0, PlayerPrefs.GetInt("MusicEnabled"));
-        Assert.False(MainGame.MusicEnabled);
+        foreach (var pref in new[] { "MusicEnabled", "SFXEnabled", "TipsEnabled", "TimedMode", "TabletEnabled" })
+        {
+            Tap(pref + "Toggle");
+            Host.Run(0.5f);
+            Assert.Equal(0, PlayerPrefs.GetInt(pref));
+        }
+        Assert.False(MainGame.MusicEnabled || MainGame.SFXEnabled || MainGame.TipsEnabled || MainGame.TimedMode || Globals.isTablet);
         Assert.False(MusicScript.staticAudio.isPlaying);
         Play.Ok("OptionsScreen");
         Play.Until(() => MainGame.BackgroundID == 20 && !MainGame.isInDialog());
@@ -232,7 +240,7 @@ public class MenuTests
     {
         Play.Level(201);
         Host.PressKey("escape");
-        Host.Run(2);
+        Host.Run(4);   // the pause menu slides in
         Tap("QuitButton");
         Play.Until(() => MainGame.BackgroundID == 20 && !GameBoard.gameStarted && MainGame.playingtrack == 0);
         Assert.False(Host.Quit);

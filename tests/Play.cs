@@ -24,8 +24,7 @@ public static class Play
     /// <summary>From a fresh title: the level's button on the map (or, for a test level, its start), until the board is playable.</summary>
     public static GameBoard Level(int level)
     {
-        var game = Title();
-        if (level > 1) PlayerPrefs.SetInt("LevelReached", level);
+        var game = Title(before: () => { if (level > 1) PlayerPrefs.SetInt("LevelReached", level); });   // a saved game that has reached it
         if (level > 100) game.StartCoroutine(game.StartGameFrom(level));
         else
         {
@@ -59,7 +58,7 @@ public static class Play
         Player.TapCell(2, 0);
         Player.TapCell(2, 1);
         Until(() => GameObject.Find("LevelComplete(Clone)"));
-        Host.Run(1);
+        Host.Run(3);   // the summary slides in
         Ok("LevelComplete(Clone)");
     }
 

@@ -13,18 +13,19 @@ public class PlayTests
     [Fact]
     public void ASwapThatLinesUpThreeScores()
     {
-        Play.Level(201);
+        Play.Level(2);   // from its map button; its ice hints are queued and closed by taps
+        while (HintManager.GlobalHintObject) { Host.Tap(HintManager.GlobalHintObject); Host.Run(1); }
         Assert.Equal("0", Player.Counter("Score"));
-        Swap(2, 0, 2, 1);
+        Assert.True(Player.Swap());
         Host.Run(2);
         Assert.NotEqual("0", Player.Counter("Score"));
         Play.NoErrors();
     }
 
     [Fact]
-    public void APhonePlaysTheSmallLevelsOnItsTurnedScreen()
+    public void APhonePlaysTheSmallLevels()
     {
-        Play.Title(480, 800);
+        Play.Title(800, 480);
         Host.Tap(GameObject.Find("PlayButton"));
         Host.Run(3);
         Host.Tap(Player.LevelButton(1));

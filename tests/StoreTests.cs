@@ -62,18 +62,25 @@ public class StoreTests
         Play.Ok("PaySuccess(Clone)");
         Host.Run(1);
         Assert.Null(GameObject.Find("PaySuccess(Clone)"));
-        Play.Until(() => MainGame.BackgroundID == 20);
+        Host.Run(10);
+        Assert.Equal(20, MainGame.BackgroundID);
+        Assert.False(MainGame.isInDialog());
         Play.NoErrors();
     }
 
     [Fact]
-    public void TheUpsellClosesBackToTheTitle()
+    public void TheUpsellShowsMoreGamesAndClosesToTheLevelSelect()
     {
         Play.CompleteLevel(() => Play.Get<Globals>("Globals")._LiteVersion = true);
         Play.Until(() => MainGame.BackgroundID == 25 && GameObject.Find("BKG"));
         Host.Run(1);
+        Host.Tap(GameObject.Find("MoreGames"));
+        Host.Run(1);
+        Assert.True(Play.Logged("ChartBoost more apps shown"));
         Host.Tap(GameObject.Find("BKG").transform.Cast<Transform>().First(t => t.gameObject.name == "OK").gameObject);
-        Play.Until(() => MainGame.BackgroundID == 20 && !MainGame.isInDialog());
+        Host.Run(10);
+        Assert.Equal(19, MainGame.BackgroundID);
+        Assert.True(GameObject.Find("LevelSelect(Clone)"));
         Play.NoErrors();
     }
 

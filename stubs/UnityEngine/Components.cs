@@ -86,6 +86,6 @@ namespace UnityEngine
         internal int oneShots;
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip) => oneShots++;
+        public void PlayOneShot(AudioClip clip) { if (clip) oneShots++; }
     }
 }

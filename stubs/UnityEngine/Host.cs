@@ -57,13 +57,24 @@ namespace UnityEngine
         public static void SetWebPage(string url) { Application.webPlayer = url != null; Application.url = url ?? ""; }
 
         // ---- this frame's input ----
+        /// <summary>A player touches only the screen: a point outside it is a host error and reaches nothing.</summary>
+        static bool OnScreen(float x, float y)
+        {
+            if (x >= 0 && y >= 0 && x <= Screen.width && y <= Screen.height) return true;
+            Error("a tap at (" + x + ", " + y + ") is outside the " + Screen.width + "x" + Screen.height + " screen");
+            return false;
+        }
         public static void Mouse(float x, float y, bool held)
         {
+            if (!OnScreen(x, y)) return;
             Input.mouse = new Vector3(x, y, 0);
             if (held && !Input.held[0]) Input.pressed[0] = true;
             Input.held[0] = held;
         }
-        public static void Touch(float x, float y, TouchPhase phase) => Input.touchList = new[] { new Touch { pos = new Vector2(x, y), touchPhase = phase } };
+        public static void Touch(float x, float y, TouchPhase phase)
+        {
+            if (OnScreen(x, y)) Input.touchList = new[] { new Touch { pos = new Vector2(x, y), touchPhase = phase } };
+        }
         public static void PressKey(string name) => Input.keysDown.Add(name);
         public static void HoldKey(KeyCode key, bool held) { if (held) Input.keys.Add(key); else Input.keys.Remove(key); }
         /// <summary>Where a world point shows on the screen, through the main camera.</summary>
