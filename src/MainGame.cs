@@ -452,7 +452,7 @@ public partial class MainGame : MonoBehaviour
 		{
 			firstFrame = false;
 		}
-		if(Input.GetKeyDown("escape") && isInDialog() == false || Input.GetKey(KeyCode.Menu)) if(!inInstructions) OnMenuHit(); //backwards logic for a reason, faster exit on dialogues
+		if(Input.GetKeyDown("escape") && isInDialog() == false || Input.GetKeyDown(KeyCode.Menu)) if(!inInstructions) OnMenuHit(); //backwards logic for a reason, faster exit on dialogues
 		if(gameBoard && inDialog == 0)
 		{
 			gameBoardScript.GameUpdate();

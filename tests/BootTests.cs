@@ -14,6 +14,9 @@ public class BootTests
         Assert.Equal(0f, Camera.main.transform.rotation.eulerAngles.z, 3);
         Assert.Equal("market://search?q=pname:com.examplegames.springbonus", Globals.ShopURL);
         Play.NoErrors();
+
+        Play.Title(720, 540, before: () => Play.Get<Globals>("Globals").UseResourceFileConfig = true);   // a phone's size: HD decides
+        Assert.True(Globals.isTablet);
     }
 
     [Fact]
@@ -30,6 +33,7 @@ public class BootTests
         Assert.Equal(90f, Camera.main.transform.rotation.eulerAngles.z, 3);
         Assert.Equal(800, Globals.ScreenWidth);
         Assert.Equal(480, Globals.ScreenHeight);
+        Assert.Equal(0.625f, Globals.VirtualResolutionChange, 3);
         Assert.Equal(globals.AmazonStoreURL, Globals.ShopURL);
     }
 }

@@ -61,6 +61,7 @@ public class MenuTests
         Host.Run(3);
         var second = Player.LevelButton(2);
         Host.Tap(Player.LevelButton(3));
+        Host.Tap(second);   // within the button's delay
         Host.Run(0.6f);
         Host.Tap(second);
         Play.Until(() => GameBoard.gameStarted);
@@ -200,9 +201,8 @@ public class MenuTests
         Host.Run(1);
         Assert.False(GameBoard.gamePaused);
         Assert.False(MainGame.inPauseMenu);
-        Host.HoldKey(KeyCode.Menu, true);
+        Host.PressKey("menu");
         Host.Step(1 / 30f);
-        Host.HoldKey(KeyCode.Menu, false);
         Assert.True(MainGame.inPauseMenu);
         Play.NoErrors();
     }

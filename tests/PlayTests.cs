@@ -41,6 +41,15 @@ public class PlayTests
     }
 
     [Fact]
+    public void ALevelDealsOnlyItsOwnGems()
+    {
+        Play.Level(206);   // gems 2-5: ids 1-4
+        for (int x = 0; x < 6; x++)
+            for (int y = 0; y < 6; y++)
+                Assert.InRange(GameBoard.gameBoardId[x, y], 1, 4);
+    }
+
+    [Fact]
     public void MeetingTheGoalsCompletesTheLevel()
     {
         Play.Level(201);
@@ -67,6 +76,7 @@ public class PlayTests
         Host.Run(1.1f);
         Assert.True(MainGame._audioContext.oneShots > sounds);   // a beep in the last ten seconds
         Assert.True(((Timer)GameObject.Find("Timer").GetComponent(typeof(Timer))).spriteID > 0);
+        Assert.Equal(1 / 64f, ((Timer)GameObject.Find("Timer").GetComponent(typeof(Timer))).pixelWidth);   // its texture's own size
         Play.Until(() => GameBoard.TimeUp || GameBoard.GameOver);
         Play.Until(() => GoalsLogged() == 2);
         Play.Until(() => GameBoard.gameStarted && !GameBoard.levelcleared && !GameBoard.LevelLoading);

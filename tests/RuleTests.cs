@@ -73,6 +73,30 @@ public class RuleTests
     }
 
     [Fact]
+    public void TheLastMoveTheHintScanFindsKeepsTheLevelGoing()
+    {
+        Play.Level(207);   // its one move is found in the scan's last batch
+        Swap(1, 3, 1, 2);
+        Play.Until(() => GameObject.Find("LevelComplete(Clone)"));
+        Assert.False(GameBoard.GameOver);
+    }
+
+    [Fact]
+    public void AMatchOverTwoDeepIceCracksItWithoutMelting()
+    {
+        Play.Title();
+        var board = (GameBoard)Play.Main.HDGameBoardPrefab.GetComponent(typeof(GameBoard));
+        ((BasicTile3DNoAnim)board.tileBackground.GetComponent(typeof(BasicTile3DNoAnim))).onMatchedParticles = board.MatchParticles;   // the melt's particles only
+        Play.Main.StartCoroutine(Play.Main.StartGameFrom(208));
+        Play.Until(() => GameBoard.gameStarted);
+        Host.Run(1);
+        int ice = GameBoard.armourBlockCount;
+        Swap(2, 0, 2, 1);
+        Assert.Equal(ice, GameBoard.armourBlockCount);
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void AnEggThatReachesTheBottomIsCollected()
     {
         Play.Level(205);

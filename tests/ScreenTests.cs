@@ -228,9 +228,12 @@ public class LayoutTests
         Play.Title();
         var pixel = On<Pixelperfect>("Pixel");
         var scale = On<GlobalScale>("Scale");
+        scale.Scale = new Vector3(2, 2, 2);
+        var copy = (GameObject)Object.Instantiate(scale.gameObject);
         Host.Run(0.1f);
         Assert.False(pixel.enabled);
         Assert.False(scale.enabled);
+        Assert.Equal(2f, ((GlobalScale)copy.GetComponent(typeof(GlobalScale))).Scale.x);
     }
 
     [Fact]
@@ -286,10 +289,17 @@ public class LayoutTests
         Assert.Null(GameObject.Find("NotOnPhone"));
         Assert.Equal(-1000, GameObject.Find("HD").transform.position.y);
 
+        Play.Title(720, 480);
+        On<TabletDestroy>("TabletDestroy").Move = new Vector3(0.1f, 0, 0);
+        Host.Run(0.1f);
+        Assert.Equal(0.4f, GameObject.Find("TabletDestroy").transform.localPosition.x, 3);
+
         Play.Title(1024, 768);
+        On<TabletDestroy>("TabletDestroy");
         On<DestroyOnIphone>("OnTablet");
         On<HDTag>("HD");
         Host.Run(0.1f);
+        Assert.Null(GameObject.Find("TabletDestroy"));
         Assert.True(GameObject.Find("OnTablet"));
         Assert.Equal(0.2f, GameObject.Find("HD").transform.position.y, 3);
     }
@@ -345,10 +355,11 @@ public class AnimationTests
         var bounce = Host.Add<Bounce>(Scene.Quad("Bounce"));
         bounce.BounceY = 1;
         var text = Host.Add<Textgrowfade>(Scene.Quad("Text"));
+        var text2 = Host.Add<Textgrowfade>(Scene.Quad("Text2"));
         var frames = Host.Add<animsprite>(Scene.Quad("Frames"));
         frames.animating = true;
-        frames.textureWidth = frames.textureHeight = 64;
         frames.spriteWidth = frames.spriteHeight = 16;
+        var clock = Host.Add<TimerSprite>(Scene.Quad("Clock"));
         var delayed = Host.Add<DelayThenScaleIn>(Scene.Quad("Delayed"));
         Host.Run(0.5f);
         Assert.InRange(rotate.transform.rotation.eulerAngles.z, 40f, 50f);
@@ -356,9 +367,13 @@ public class AnimationTests
         Assert.True(text.transform.localScale.x > 1);
         Assert.NotEqual(1, frames.spriteID);
         Assert.Equal(frames.uvs, ((MeshFilter)frames.GetComponent(typeof(MeshFilter))).mesh.uv);
+        Assert.Equal(1 / 64f, frames.pixelWidth);   // the texture's own size
+        Assert.Equal(1 / 64f, clock.pixelWidth);
         GameBoard.GameTime = 0.1f;
         Host.Step(0.02f);
         Assert.True(bounce.transform.localPosition.y > 0);
+        Host.Run(0.6f);
+        Assert.True(text && text2);   // each fades on its own: in 0.67 s, out in 1 s
         Host.Run(5);
         Assert.False(text);
         Assert.Same(delayed.transform, delayed.starttransform);
@@ -381,6 +396,10 @@ public class BuildSettingsTests
         settings.ProductName = "Spring Bonus";
         settings.BuildHD = settings.BuildDemo = true;
         Assert.Equal("com.examplegames.springbonushddemo", settings.GetBundleName());
+        settings.BuildIDevice = true;
+        settings.iOSBaseBundleName = "com.examplegames.ios.springbonus";
+        settings.iOSTabletBundleAppend = "hd";
+        Assert.Equal("com.examplegames.ios.springbonushd", settings.GetBundleName());
         Assert.Equal("Spring Bonus hd demo", settings.GetProductName());
         Assert.Equal(3003, settings.GetBuildId());
         Assert.Equal(3004, settings.GetBuildId());

@@ -40,6 +40,7 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => pressed[button];
         public static bool GetKey(KeyCode key) => keys.Contains(key);
         public static bool GetKeyDown(string name) => keysDown.Contains(name);
+        public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key.ToString().ToLower());   // the key's name, as PressKey takes it
         public static Touch[] touches => touchList;
         public static int touchCount => touchList.Length;
         public static Vector3 acceleration => new Vector3(0, 0, -1);

@@ -1659,7 +1659,7 @@ public class GameBoardold : MonoBehaviour {
 	public virtual int getRandomTileId() {
 		int r = 0;
 		
-		r = ((int)UnityEngine.Random.Range(0,useGems+0.999f));
+		r = UnityEngine.Random.Range(0,useGems);
 		
 		if(r <= useGems)
 			return TilesInUse[r];
@@ -2429,8 +2429,6 @@ public class GameBoardold : MonoBehaviour {
 						checkingx = 0;
 						
 						if(checkingy > levelHeight) {
-							movesFound = 0;
-							
 							if(NoMovesForced)
 							movesFound = 0;
 							
@@ -3533,6 +3531,7 @@ public class GameBoardold : MonoBehaviour {
 			bool successful = false;
 			
 			if(IsPartOfMatch(x,y)) {
+				successful = true;
 				movePosition.x = x+newx;
 				movePosition.y = y+newy;
 			}
@@ -3685,7 +3684,7 @@ public class GameBoardold : MonoBehaviour {
 			
 			if(i == BONUS_SANTA) 
 			while(i == BONUS_SANTA) {
-				i = UnityEngine.Random.Range(BONUS_BOMB,BONUS_CLOVER);
+				i = UnityEngine.Random.Range(BONUS_BOMB,BONUS_CLOVER+1);
 				
 				if(CanBonusBeUsed(i) == false)
 					i = BONUS_SANTA;

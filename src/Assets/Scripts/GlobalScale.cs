@@ -7,7 +7,7 @@ using Boo.Lang.Runtime;
 public class GlobalScale : UnityEngine.MonoBehaviour
 {
     public UnityEngine.Vector3 Scale;
-    public virtual void Awake()
+    public GlobalScale()
     {
         Scale = new UnityEngine.Vector3(1, 1, 1);
     }

@@ -127,6 +127,7 @@ public class Globals : UnityEngine.MonoBehaviour
             if (ctx[0] == "HD")
             {
                 TabletBuild = true;
+                isTablet = TabletBuild;
                 UnityEngine.Debug.Log("HD BUILD!!!!");
             }
             else
@@ -147,7 +148,7 @@ public class Globals : UnityEngine.MonoBehaviour
         }
         if (rotateCamera == isTrue)
         {
-            UnityEngine.Camera.main.transform.Rotate(0, 0, 90);
+            UnityEngine.Camera.main.transform.rotation = UnityEngine.Quaternion.Euler(0, 0, 90);
             ScreenWidth = UnityEngine.Screen.height;
             ScreenHeight = UnityEngine.Screen.width;
         }
@@ -161,7 +162,7 @@ public class Globals : UnityEngine.MonoBehaviour
             ScreenWidth = ((int)(ScreenHeight * 1.5f));
             iPhone5Hack = true;
         }
-        VirtualResolutionChange = ScreenHeight / targetResolutionHeight;
+        VirtualResolutionChange = (float)ScreenHeight / targetResolutionHeight;
         ASP = ScreenHeight;
         WID = ScreenWidth;
         aspect = WID / ASP;

@@ -22,7 +22,7 @@ public class MatchedScript : MonoBehaviour
     {
         timer += Time.deltaTime;
         if (rot == 0)
-            rot = Random.Range(-1, 1) * 400;
+            rot = Random.Range(-1f, 1f) * 400;
         transform.Rotate(0, 0, rot * Time.deltaTime);
 
 

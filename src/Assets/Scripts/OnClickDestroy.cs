@@ -10,12 +10,12 @@ public class OnClickDestroy : MonoBehaviour
     {
         if (!clicked)
         {
+            clicked = true;
             ((MainGame)GameObject.Find("MainGame").GetComponent(typeof(MainGame))).PlayClick();
             MainGame.FadeOut();
             yield return new WaitForSeconds(Globals.FadeOutTime);
             Destroy(gameObject, 0.1f);
             yield return new WaitForSeconds(Globals.FadeOutTime);
-            clicked = true;
         }
     }
 }

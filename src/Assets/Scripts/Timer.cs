@@ -66,10 +66,10 @@ public class Timer : MonoBehaviour
             position.y = num;
             transform.position = position;
         }
-        pixelWidth = 1f / textureWidth;
-        pixelHeight = 1f / textureHeight;
         textureWidth = renderer.material.mainTexture.width;
         textureHeight = renderer.material.mainTexture.height;
+        pixelWidth = 1f / textureWidth;
+        pixelHeight = 1f / textureHeight;
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
         var vertices = mesh.vertices;
         mesh.uv = uvs;

@@ -40,6 +40,7 @@ public class TimerSprite : MonoBehaviour
     }
     public void FixedUpdate()
     {
+        if (EndTime == 0) return;
         var num = EndTime - StartTime;
         var num2 = (GameBoard.GameTime - StartTime) / num;
         var num3 = num2 * 13;
@@ -47,10 +48,10 @@ public class TimerSprite : MonoBehaviour
     }
     public void Start()
     {
-        pixelWidth = 1f / textureWidth;
-        pixelHeight = 1f / textureHeight;
         textureWidth = renderer.material.mainTexture.width;
         textureHeight = renderer.material.mainTexture.height;
+        pixelWidth = 1f / textureWidth;
+        pixelHeight = 1f / textureHeight;
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
         var vertices = mesh.vertices;
         mesh.uv = uvs;

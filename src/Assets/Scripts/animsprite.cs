@@ -29,10 +29,10 @@ public class animsprite : MonoBehaviour
     }
     public void Start()
     {
-        pixelWidth = 1f / textureWidth;
-        pixelHeight = 1f / textureHeight;
         textureWidth = renderer.material.mainTexture.width;
         textureHeight = renderer.material.mainTexture.height;
+        pixelWidth = 1f / textureWidth;
+        pixelHeight = 1f / textureHeight;
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
         var vertices = mesh.vertices;
         mesh.uv = uvs;

@@ -87,7 +87,7 @@ public class BasicTile3DNoAnim : MonoBehaviour {
 				}
 				return true;
 			} else {
-				if (onMatchedParticles) {
+				if (onMatchedParticles2) {
 					GameObject go = (GameObject)Instantiate(onMatchedParticles2, transform.position, Quaternion.identity);
 					Destroy(go, 2);
 					go.transform.position = new Vector3(go.transform.position.x, go.transform.position.y, 1);

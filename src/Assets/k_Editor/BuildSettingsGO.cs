@@ -46,6 +46,7 @@ public class BuildSettingsGO : MonoBehaviour {
 	public string GetBundleName() {
 		string bundleName = BaseBundleName;
 		if ((BuildIDevice)) {
+			bundleName = iOSBaseBundleName;
 			if ((BuildHD)) bundleName = bundleName + iOSTabletBundleAppend;
 			if ((BuildDemo)) bundleName = bundleName + iOSDemoBundleAppend;
 		}

@@ -1453,7 +1453,7 @@ using System.Collections;
 	public virtual int getRandomTileId()
 	{
 		int rnd = 0;
-		rnd = (int)Random.Range(0, useGems + 0.999f);
+		rnd = Random.Range(0, useGems);
 		return (!(rnd > useGems)) ? TilesInUse[rnd] : 0;
 	}
 	
@@ -2167,8 +2167,6 @@ using System.Collections;
 						checkingx = 0;
 						if(checkingy > levelHeight)
 						{
-							movesFound = 0;
-							
 							if(NoMovesForced)movesFound=0;
 							
 							if(movesFound == 0 && GameOver == false)
@@ -3237,6 +3235,7 @@ using System.Collections;
 			
 			if(IsPartOfMatch(x,y))
 			{
+				foundMove = true;
 				movePosition.x = x+xplus;
 				movePosition.y = y+yplus;
 			}
@@ -3378,7 +3377,7 @@ using System.Collections;
 			if(bonus == BONUS_SANTA)
 				while(bonus == BONUS_SANTA)
 				{
-					bonus = UnityEngine.Random.Range(BONUS_BOMB,BONUS_CLOVER);
+					bonus = UnityEngine.Random.Range(BONUS_BOMB,BONUS_CLOVER+1);
 					
 					if(CanBonusBeUsed(bonus) == false)
 						bonus = BONUS_SANTA;

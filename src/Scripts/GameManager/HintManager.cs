@@ -68,7 +68,7 @@ public class HintManager:MonoBehaviour
 
     public static void ClearHints()
     {
-        for(int i=0;i<25;i++) HintsDisplayed[i]=false;
+        for(int i=0;i<HintsDisplayed.Length;i++) HintsDisplayed[i]=false;
     }
 
     public static bool HintDisplayed(int id)
@@ -447,9 +447,12 @@ public class HintManager:MonoBehaviour
 		
     public virtual void OnDestroy()
     {
-        HintCell.x=-1;
-        HintCell.y=-1;
-        HintManager.GlobalHintObject = null;
+        if(HintManager.GlobalHintObject == this.gameObject)
+        {
+            HintCell.x=-1;
+            HintCell.y=-1;
+            HintManager.GlobalHintObject = null;
+        }
         HintManager.CheckQue(0);
 
     }

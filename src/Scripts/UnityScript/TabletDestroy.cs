@@ -21,6 +21,6 @@ public class TabletDestroy : UnityEngine.MonoBehaviour
 		{
 			UnityEngine.Object.Destroy(this.gameObject);
 		}
-		UnityEngine.Object.Destroy(this.gameObject);
+		if (Globals.isTablet) UnityEngine.Object.Destroy(this.gameObject);
 	}
 }

@@ -6,8 +6,8 @@ using UnityEngine;
 [System.Serializable]
 public class Textgrowfade : UnityEngine.MonoBehaviour
 {
-	static public bool fading;
-	static public float a = 2.0f;
+	public bool fading;
+	public float a = 2.0f;
 	public float Growsize;
 	public bool LimitGrowth;
 	public float LimitTime;
@@ -27,7 +27,7 @@ public class Textgrowfade : UnityEngine.MonoBehaviour
 	public virtual IEnumerator  Start()
 	{
 		fading = false;
-		Textgrowfade.a = -0.5f;
+		a = -0.5f;
 		yield return new WaitForSeconds(StartDelay);
 		started = true;
 	}
@@ -44,15 +44,15 @@ public class Textgrowfade : UnityEngine.MonoBehaviour
 				usedTime = 0;
 			}
 			if (fading) {
-				Textgrowfade.a -= FadeOutSpeed * usedTime;
-				if ( !(0 <= Textgrowfade.a) )
+				a -= FadeOutSpeed * usedTime;
+				if ( !(0 <= a) )
 				{
 					UnityEngine.Object.Destroy(this.gameObject, 0);
 				}
 			} else {
-				Textgrowfade.a += FadeInSpeed * usedTime;
-				if ( !(Textgrowfade.a <= SolidStageTime) ) {
-					Textgrowfade.a = SolidStageTime;
+				a += FadeInSpeed * usedTime;
+				if ( !(a <= SolidStageTime) ) {
+					a = SolidStageTime;
 					fading = true;
 				}
 			}
@@ -62,7 +62,7 @@ public class Textgrowfade : UnityEngine.MonoBehaviour
 				float usedmod = (Growsize - 1) * usedTime * 60;
 				transform.localScale = transform.localScale * (1 + usedmod);
 			}
-			float colora = Textgrowfade.a;
+			float colora = a;
 			if ( !(colora <= 1) )
 			{
 				colora = 1;

@@ -37,10 +37,10 @@ public class LevelSelectButton : MonoBehaviour
 	{
 		if(!wasclicked && !anybuttonwasclicked)
 		{
-			yield return new WaitForSeconds(ActionDelay);
-			mainGame.BroadcastMessage("StartGameFrom",value);
 			wasclicked = true;
 			anybuttonwasclicked = true;
+			yield return new WaitForSeconds(ActionDelay);
+			mainGame.BroadcastMessage("StartGameFrom",value);
 		}
 	}
 	
