@@ -50,6 +50,13 @@ public class PlayTests
     }
 
     [Fact]
+    public void ALevelStartsWithItsWholeGoal()
+    {
+        Play.Level(1);   // match 10 of gem type 2, the type of the match the board forces while it is built
+        Assert.Equal("10", Play.Get<exSpriteFont>("TargetText0").text);
+    }
+
+    [Fact]
     public void MeetingTheGoalsCompletesTheLevel()
     {
         Play.Level(201);

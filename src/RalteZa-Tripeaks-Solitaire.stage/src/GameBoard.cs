@@ -954,8 +954,10 @@ using System.Collections;
 			cellMoving[x,y] = false;
 		}
 		
+		int goalMatches = GoalMatches, goalMatchesType = GoalMatchesType, goalCount = GoalCount;   // the forced match counts toward no goal
 		findMatchesQuick();
 		ProcessRemovals(true, true);
+		GoalMatches = goalMatches; GoalMatchesType = goalMatchesType; GoalCount = goalCount;
 		
 		for(y=1;y<4;y++)
 		{
