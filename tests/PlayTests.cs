@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Job 5, 6 and 7: playing a level, the timer and game over, hints. Test levels 201-205 (tests/data)
+// Job 5, 6 and 7: playing a level, the timer and game over, hints. Test levels 201-208 (tests/data)
 // have known boards; 203 holds the rule cases.
 public class PlayTests
 {
