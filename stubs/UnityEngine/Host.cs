@@ -76,7 +76,6 @@ namespace UnityEngine
             if (OnScreen(x, y)) Input.touchList = new[] { new Touch { pos = new Vector2(x, y), touchPhase = phase } };
         }
         public static void PressKey(string name) => Input.keysDown.Add(name);
-        public static void HoldKey(KeyCode key, bool held) { if (held) Input.keys.Add(key); else Input.keys.Remove(key); }
         /// <summary>Where a world point shows on the screen, through the main camera.</summary>
         public static Vector3 ScreenPoint(Vector3 world)
         {
