@@ -56,7 +56,7 @@ public static class Scene
         return root;
     }
 
-    /// <summary>Builds the game's scene and registers the scenes it loads; PrideNo asks the game's server at serverUrl.</summary>
+    /// <summary>Builds the game's scene and registers the scenes it loads; Analytics asks the game's server at serverUrl.</summary>
     public static MainGame Build(string serverUrl)
     {
         RegisterScenes();
@@ -71,7 +71,7 @@ public static class Scene
 
         Add<Globals>(Host.Create("Globals"));
         var chartBoost = Add<ChartBoostJS>(Host.Create("ChartBoost"));
-        var prideNo = Add<PrideNo>(Host.Create("PrideNo"), p => { p.ChartBoostScript = chartBoost; p.AnalyticURL = p.InEditorURL = serverUrl; });
+        var analytics = Add<Analytics>(Host.Create("Analytics"), p => { p.ChartBoostScript = chartBoost; p.AnalyticURL = p.InEditorURL = serverUrl; });
 
         var main = Host.Create("MainGame");
         Add<AudioSource>(main);
@@ -121,7 +121,7 @@ public static class Scene
         game.PayFail = Message("PayFail");
         game.WaitObject = Quad("Wait", camera.transform, 0, 0, 2, 0.2f);
         game.ChartBoostScript = chartBoost;
-        game.prideNo = prideNo;
+        game.analytics = analytics;
         game.LevelSelect = Prefab(LevelSelect());
         game.SDGameBoardPrefab = Prefab(Board("SDGameBoard"));
         game.HDGameBoardPrefab = Prefab(Board("HDGameBoard"));

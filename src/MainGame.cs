@@ -108,9 +108,9 @@ public partial class MainGame : MonoBehaviour
 	}
 		
 	public ChartBoostJS ChartBoostScript;
-	public PrideNo prideNo;
+	public Analytics analytics;
 	[System.NonSerialized]
-	public static PrideNo _prideNo;
+	public static Analytics _analytics;
 
 	[System.NonSerialized]
 	public static float IntroStartTime;
@@ -279,7 +279,7 @@ public partial class MainGame : MonoBehaviour
 		_audioContext = audio;
 		
 		_DemoGame = Globals.isDemo;
-		_prideNo = prideNo;
+		_analytics = analytics;
 		
 	}
 	
@@ -294,7 +294,7 @@ public partial class MainGame : MonoBehaviour
 		Application.targetFrameRate = FPS;	
 		HideContinue();
 		
-		prideNo.StartCoroutine(prideNo.GetLevelCountData());
+		analytics.StartCoroutine(analytics.GetLevelCountData());
 		Debug.Log("Requested data- hopefully.");
 	
 		if(PlayerPrefs.GetInt("MusicEnabled",1) == 1) MusicEnabled = true;
@@ -395,7 +395,7 @@ public partial class MainGame : MonoBehaviour
 			
 			string purchasedID = PlayerPrefs.GetString("LastPurchased");
 			int UL = UnlockedLevels;
-			prideNo.StartCoroutine(prideNo.RegisterPurchase(purchasedID,MaxLevel,UL,maximumUnlockableLevels));
+			analytics.StartCoroutine(analytics.RegisterPurchase(purchasedID,MaxLevel,UL,maximumUnlockableLevels));
 			PlayerPrefs.SetString("LastPurchased",string.Empty);
 			
 			

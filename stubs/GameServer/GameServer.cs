@@ -1,4 +1,4 @@
-// Stand-in for the game's server (GetDemoLevels.php), which PrideNo asks for a demo build's level count
+// Stand-in for the game's server (GetDemoLevels.php), which Analytics asks for a demo build's level count
 // and tells of purchases. It listens on this machine's loopback address, answers "Type=Min" and
 // "Type=Max" with the counts it was started with, answers anything else "OK" and keeps what it is sent.
 using System;
@@ -13,7 +13,7 @@ public sealed class GameServer : IDisposable
     readonly int minLevels, maxLevels;
     readonly List<string> requests = new List<string>();
 
-    /// <summary>The address to give PrideNo.AnalyticURL: queries are appended to it.</summary>
+    /// <summary>The address to give Analytics.AnalyticURL: queries are appended to it.</summary>
     public string Url { get; }
 
     public GameServer(int minLevels, int maxLevels)

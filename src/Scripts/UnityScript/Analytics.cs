@@ -1,13 +1,13 @@
 using System;
 [System.Serializable]
-public class PrideNo : UnityEngine.MonoBehaviour
+public class Analytics : UnityEngine.MonoBehaviour
 {
 	public static string _AnalyticURL;
 	public string AnalyticURL;
 	public string InEditorURL;
-	public static PrideNo instance;
+	public static Analytics instance;
 	public ChartBoostJS ChartBoostScript;
-	public PrideNo() 
+	public Analytics() 
 	{
 		AnalyticURL = "http://games.example/Test/GetDemoLevels.php?";
 		InEditorURL = "http://games.example/Test/GetDemoLevels.php?";
@@ -15,7 +15,7 @@ public class PrideNo : UnityEngine.MonoBehaviour
 	public virtual void  Awake()
 	{
 		_AnalyticURL = AnalyticURL;
-		instance = (PrideNo)this.GetComponent(typeof(PrideNo));
+		instance = (Analytics)this.GetComponent(typeof(Analytics));
 	}
 	public virtual System.Collections.IEnumerator GetLevelCountData()
 	{
