@@ -20,9 +20,8 @@ public class AnimateClickedButton1 : MonoBehaviour
             
             if(clickedTime == 0)
             {
-                float tempval = transform.position.z - 2;
                 Vector3 temppos = transform.position;
-                temppos.z = tempval;
+                temppos.z -= 2;
                 transform.position = temppos;
                 clickedTime = Time.time + 0.5f;//click this button for .5 of a second.
                 targetScale = transform.localScale * 2;//scale up a bit.
@@ -55,9 +54,8 @@ public class AnimateClickedButton1 : MonoBehaviour
         if(clickedTime <= Time.time && clickedTime > 0)//when we are done this button, scale it back.
         {
             transform.localScale = startScale;
-                    float tempval = startz;
                 Vector3 temppos = transform.position;
-                temppos.z = tempval;
+                temppos.z = startz;
             transform.position = temppos;
             //make sure we don't keep animating.
             clickedTime = 0;

@@ -19,9 +19,6 @@ public class AnimateClickedButton : MonoBehaviour
     //the message when clicked, from extend2D.
     public void OnClicked()
     {   
-
-        bool trueval = true;
-        
         if(clickedTime == 0)
         {
             originalPosition = transform.localPosition;
@@ -29,7 +26,7 @@ public class AnimateClickedButton : MonoBehaviour
                 transform.position = transform.position + new Vector3(0.0025f, -0.0025f, 0);
             //the original position of the button, the button will be animated from here.
             GameObject mainGameObj = GameObject.Find("MainGame");
-            if(mainGameObj && PlayClick == trueval)
+            if(mainGameObj && PlayClick)
                 mainGameObj.SendMessage("PlayClick");
                 
             
@@ -63,21 +60,15 @@ public class AnimateClickedButton : MonoBehaviour
 
     public void _LateUpdate()
     {
-        bool answer = false;
-        answer = true;
-        if(Application.isWebPlayer)
-            answer = true;
     //hack to not block mouse clicks at beginning of the game.
-        if(hideInMenu && !GameBoard.gameStarted && answer == true)
-        {       int tempz = -1000;
-                Vector3 temppos = transform.position;
-                temppos.z = tempz;
+        if(hideInMenu && !GameBoard.gameStarted)
+        {       Vector3 temppos = transform.position;
+                temppos.z = -1000;
             transform.position = temppos;//if we are in the menu, hide buttons that just redirect players to other parts of the game.
         }
         else if(hideInMenu)//fix startz.
-        {            float tempval = startz;
-                Vector3 temppos2 = transform.position;
-                temppos2.z = tempval;
+        {       Vector3 temppos2 = transform.position;
+                temppos2.z = startz;
             transform.position = temppos2;//if not, then make it accessible.
         }
     }

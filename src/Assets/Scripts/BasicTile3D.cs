@@ -43,7 +43,7 @@ public class BasicTile3D : MonoBehaviour {
         this.id = i;
     }
     
-    public void oSwitchTo(Vector2 vector)
+    public void SwitchTo(Vector2 vector)
     {
         switchingTo = vector;
     }
@@ -69,7 +69,7 @@ public class BasicTile3D : MonoBehaviour {
                     
                     if(onMatchedIceBlock)
                     {
-                        GameObject tempOM = (Instantiate(onMatchedIceBlock, transform.position + new Vector3(0, 0, -0.1f), Quaternion.identity) as GameObject);
+                        Instantiate(onMatchedIceBlock, transform.position + new Vector3(0, 0, -0.1f), Quaternion.identity);
                     }
                 }
                 
@@ -91,7 +91,7 @@ public class BasicTile3D : MonoBehaviour {
             
             if(onMatchedIceBlock)
             {
-                GameObject tempOM2 = (Instantiate(onMatchedIceBlock, transform.position + new Vector3(0, 0, -0.1f), Quaternion.identity) as GameObject);
+                Instantiate(onMatchedIceBlock, transform.position + new Vector3(0, 0, -0.1f), Quaternion.identity);
             }
         }
         return life< 0;
@@ -248,20 +248,18 @@ public class BasicTile3D : MonoBehaviour {
     {
         selectScale = i;
         resizing = 20;
-var tempval = (scale.x * selectScale) * 0.4f + (transform.localScale.x * .6f);
-Vector3 tempScale = transform.localScale;
-tempScale.x = tempval;
-transform.localScale = tempScale;
-var tempval2 = transform.localScale.x;
-tempScale = transform.localScale;
-tempScale.y = tempval2;
-transform.localScale = tempScale;
+        Vector3 tempScale = transform.localScale;
+        tempScale.x = (scale.x * selectScale) * 0.4f + (transform.localScale.x * .6f);
+        transform.localScale = tempScale;
+        tempScale = transform.localScale;
+        tempScale.y = tempScale.x;
+        transform.localScale = tempScale;
         if(sprites[iconLayer] != null)
         sprites[iconLayer].SetDrawLayer(20);
     }
     
     public void Update () {
-        Quaternion tempvar = Quaternion.identity;
+        Quaternion rotation = Quaternion.identity;
         
         if(!matched)
         {
@@ -275,10 +273,9 @@ transform.localScale = tempScale;
                     {
                         if(sprites[iconLayer] != null)
                         sprites[iconLayer].SetDrawLayer(0);//go to original draw layer
-                        var tempval = startz;
-                        Vector3 tempos = transform.position;
-                        tempos.z = tempval;
-                        transform.position = tempos;//move it to original z position
+                        Vector3 pos = transform.position;
+                        pos.z = startz;
+                        transform.position = pos;//move it to original z position
                         resizing = -1;
                     }
                     i = 0;
@@ -290,10 +287,9 @@ transform.localScale = tempScale;
                             if(Mathf.Abs(transform.localScale.x - scale.x) > 0.01f)
                             {
                                 
-                                 var tempOne = scale.x * 0.2f + (transform.localScale.x * .8f); 
-                                 Vector3 tempTwo = transform.localScale;
-                                 tempTwo.x = tempOne;
-                                 transform.localScale = tempTwo;
+                                 Vector3 localScale = transform.localScale;
+                                 localScale.x = scale.x * 0.2f + (transform.localScale.x * .8f);
+                                 transform.localScale = localScale;
                                  var rot = transform.rotation.eulerAngles.z *0.6f;
                                  
                                  Quaternion tempRotation = transform.rotation;
@@ -302,17 +298,14 @@ transform.localScale = tempScale;
                                  tempRotation.eulerAngles = tempVect;
                                  transform.rotation = tempRotation;
                                  
-                                 var tempNumber = transform.localScale.x;
-                                
-                                Vector3 tempUno = transform.localScale;
-                                tempUno.y = tempNumber;
-                                transform.localScale = tempUno;
+                                localScale = transform.localScale;
+                                localScale.y = localScale.x;
+                                transform.localScale = localScale;
                                  if(Mathf.Abs(transform.localScale.x - scale.x) <= 0.01f) //if it's close enough, snap back to its old scale
                                  {
-                                    var tempuo = scale.x;
-                                    Vector3 tempunad = transform.localScale;
-                                    tempunad.x = tempuo;
-                                    transform.localScale = tempunad;
+                                    localScale = transform.localScale;
+                                    localScale.x = scale.x;
+                                    transform.localScale = localScale;
                                      rot = 0;
                                      
                                      tempRotation = transform.rotation;
@@ -321,19 +314,18 @@ transform.localScale = tempScale;
                                      tempRotation.eulerAngles = tempVect;
                                      transform.rotation = tempRotation;
                                      
-                                     tempNumber = transform.localScale.x;
-                                    tempUno = transform.localScale;
-                                    tempUno.y = tempNumber;
-                                    transform.localScale = tempUno;
+                                    localScale = transform.localScale;
+                                    localScale.y = localScale.x;
+                                    transform.localScale = localScale;
                                  }
                               }
                          }
                          if(animationMode == 1 && life == 0)
                          {
                              //wobble tiles
-                             tempvar = Quaternion.Euler(0, 0, Mathf.Cos((GameBoard.GameTime + rotoffset) * 8.3f) * 1);
+                             rotation = Quaternion.Euler(0, 0, Mathf.Cos((GameBoard.GameTime + rotoffset) * 8.3f) * 1);
                              
-                             transform.rotation = tempvar;
+                             transform.rotation = rotation;
                          }
                          if(animationMode == 2 && resizing < 1)//only animate if we aren't animating resizing to normal
                         {
@@ -341,20 +333,18 @@ transform.localScale = tempScale;
                             speed = 1;
                             if(GameBoard.MagicCount > 0.9999f)
                             speed = 1.5f;
-                            var tempval2 = scale.x * (1.15f + Mathf.Abs(Mathf.Cos((GameBoard.GameTime * speed + rotoffset) * 3.5f)*0.3f));
-                            Vector3 tunofo = transform.localScale;
-                            tunofo.x = tempval2;
-                            transform.localScale = tunofo;
+                            Vector3 localScale = transform.localScale;
+                            localScale.x = scale.x * (1.15f + Mathf.Abs(Mathf.Cos((GameBoard.GameTime * speed + rotoffset) * 3.5f)*0.3f));
+                            transform.localScale = localScale;
                             
-                            var tempval3 = transform.localScale.x;
-                            Vector3 tiuna = transform.localScale;
-                            tiuna.y = tempval3;
-                            transform.localScale = tiuna;
+                            localScale = transform.localScale;
+                            localScale.y = localScale.x;
+                            transform.localScale = localScale;
                         }
                         //animation for hinted tiles
                   if(animationLoop > -1)
                     {
-                        transform.rotation = tempvar;
+                        transform.rotation = rotation;
                         transform.localScale = scale * 1.4f;
                        sprites[iconLayer].zOrder.x = (Mathf.Cos((GameBoard.GameTime * 20) + rotoffset) * 0.0075f);
                         animationLoop += Time.deltaTime * 6 * 2;
@@ -371,10 +361,9 @@ transform.localScale = tempScale;
             
             if(border)
             {
-            var tempval = 7.9f;
-            Vector3 tnru = border.transform.position;
-            tnru.z = tempval;
-            border.transform.position = tnru;
+            Vector3 borderPosition = border.transform.position;
+            borderPosition.z = 7.9f;
+            border.transform.position = borderPosition;
             }
         }
         else
@@ -382,24 +371,21 @@ transform.localScale = tempScale;
             if(drift)
             {
                 transform.Rotate(new Vector3(0, 0, 360 * Time.deltaTime));
-                var tempval = transform.position.y + yvel * Time.deltaTime;
-            Vector3 tuna = transform.position;
-            tuna.y = tempval;
-            transform.position = tuna;
-             var tempman = transform.position.x + xvel * Time.deltaTime;
-            Vector3 tdna = transform.position;
-            tdna.x = tempman;
-            transform.position = tdna;
+            Vector3 pos = transform.position;
+            pos.y += yvel * Time.deltaTime;
+            transform.position = pos;
+            pos = transform.position;
+            pos.x += xvel * Time.deltaTime;
+            transform.position = pos;
             }
             else
             {
                 transform.localScale *= 1.01f;
                 transform.Rotate(new Vector3(0, 0, 360 * Time.deltaTime));
                 
-                var tempval = transform.position.y + yvel * Time.deltaTime;
-            Vector3 tnala = transform.position;
-            tnala.y = tempval;
-            transform.position = tnala;
+            Vector3 pos = transform.position;
+            pos.y += yvel * Time.deltaTime;
+            transform.position = pos;
             
             yvel -= 0.035f;
             if(sprites[iconLayer] != null)

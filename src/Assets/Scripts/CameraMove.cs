@@ -45,14 +45,12 @@ public class CameraMove : MonoBehaviour
         if (MainGame.BackgroundObject)
         {
             MainGame.BackgroundObject.transform.rotation = Quaternion.identity;
-            var num = 0 + MainGame.BackgroundObject.transform.parent.position.x;
             var position = MainGame.BackgroundObject.transform.position;
-            position.x = num;
+            position.x = MainGame.BackgroundObject.transform.parent.position.x;
             MainGame.BackgroundObject.transform.position = position;
-            var num2 = MainGame.BackgroundObject.transform.parent.position.y;
-            var position2 = MainGame.BackgroundObject.transform.position;
-            position2.y = num2;
-            MainGame.BackgroundObject.transform.position = position2;
+            position = MainGame.BackgroundObject.transform.position;
+            position.y = MainGame.BackgroundObject.transform.parent.position.y;
+            MainGame.BackgroundObject.transform.position = position;
         }
     }
     public void Main()

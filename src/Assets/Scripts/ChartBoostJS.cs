@@ -31,14 +31,12 @@ public class ChartBoostJS : MonoBehaviour
     }
     public void ShowInterstitial()
     {
-        var trueValue = true;
-        if (ChartBoostAndroidEventListener.interstitialCached == trueValue)
+        if (ChartBoostAndroidEventListener.interstitialCached)
             ChartBoostAndroid.showInterstitial("default");
     }
     public void ShowMoreApps()
     {
-        var trueValue = true;
-        if (ChartBoostAndroidEventListener.moreAppsCached == trueValue)
+        if (ChartBoostAndroidEventListener.moreAppsCached)
             ChartBoostAndroid.showMoreApps();
     }
     public void RecordEvent(string @event)

@@ -17,20 +17,14 @@ public class CreditScroller : MonoBehaviour
     }
     public void Update()
     {
-        var num = transform.position.y + Time.deltaTime * scrollSpeed;
         var position = transform.position;
-        var num2 = num;
-        var position2 = position;
-        position2.y = num2;
-        transform.position = position2;
+        position.y += Time.deltaTime * scrollSpeed;
+        transform.position = position;
         if (!(transform.localPosition.y <= endy))
         {
-            var num3 = starty;
             var localPosition = transform.localPosition;
-            var num4 = num3;
-            var localPosition2 = localPosition;
-            localPosition2.y = num4;
-            transform.localPosition = localPosition2;
+            localPosition.y = starty;
+            transform.localPosition = localPosition;
         }
     }
     public void Main()

@@ -13,11 +13,11 @@ public class CreditsScript : MonoBehaviour
     public void Update()
     {
         var text = "Producer/Designer:  Alex Morgan\n\n\n";
-        text = RuntimeServices.op_Addition(text, "Programmer:  Chris Dalton\n\n\n");
-        text = RuntimeServices.op_Addition(text, "Artists:\n\nSam Fletcher, Robin Hale\n\n\n");
-        text = RuntimeServices.op_Addition(text, "Music:  Lee Hartwell\n\n\n");
-        text = RuntimeServices.op_Addition(text, "Sound Engineer:  Alex Morgan\n\n\n");
-        text = RuntimeServices.op_Addition(text, "Testers:\n\nKim Barrow, Jo Lennard\n\nPat Quinlan, Dana Ashby");
+        text += "Programmer:  Chris Dalton\n\n\n";
+        text += "Artists:\n\nSam Fletcher, Robin Hale\n\n\n";
+        text += "Music:  Lee Hartwell\n\n\n";
+        text += "Sound Engineer:  Alex Morgan\n\n\n";
+        text += "Testers:\n\nKim Barrow, Jo Lennard\n\nPat Quinlan, Dana Ashby";
         ((TextMesh)GetComponent(typeof(TextMesh))).text = text;
     }
     public void Main()

@@ -47,12 +47,9 @@ public class TaldaVikScript : MonoBehaviour
         StartCoroutine_Auto(FadeMusicIn());
         audio.Play();
         cam.BroadcastMessage("FadeIn");
-        var num = 1.5f;
         var position = transform.position;
-        var num2 = num;
-        var position2 = position;
-        position2.y = num2;
-        transform.position = position2;
+        position.y = 1.5f;
+        transform.position = position;
         yield return new WaitForSeconds(1);
         audio.PlayOneShot(endSound);
         cam.BroadcastMessage("FadeOut");

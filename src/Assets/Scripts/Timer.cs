@@ -28,13 +28,13 @@ public class Timer : MonoBehaviour
     public int animdir = 1;
     public static string TimeString(float time)
     {
-        var num = (int)time;
-        var num2 = num / 60;
-        var num3 = num % 60;
-        var text = num3.ToString();
-        if (num3 < 10)
-            text = RuntimeServices.op_Addition("0", text);
-        return RuntimeServices.op_Addition(RuntimeServices.op_Addition(num2, ":"), text);
+        var totalSeconds = (int)time;
+        var minutes = totalSeconds / 60;
+        var seconds = totalSeconds % 60;
+        var text = seconds.ToString();
+        if (seconds < 10)
+            text = "0" + text;
+        return minutes + ":" + text;
     }
     public void SetTimer(float time)
     {
@@ -43,27 +43,25 @@ public class Timer : MonoBehaviour
     }
     public float GetTimeLeft()
     {
-        var num = EndTime - GameBoard.GameTime;
-        if (!(num >= 0)) num = 0;
-        return num;
+        var timeLeft = EndTime - GameBoard.GameTime;
+        if (!(timeLeft >= 0)) timeLeft = 0;
+        return timeLeft;
     }
     public void FixedUpdate()
     {
         if (EndTime != 0)
         {
-            var num = EndTime - StartTime;
-            var num2 = (GameBoard.GameTime - StartTime) / num;
-            var num3 = num2 * 12;
-            SetSprite((int)num3);
+            var duration = EndTime - StartTime;
+            var fraction = (GameBoard.GameTime - StartTime) / duration;
+            SetSprite((int)(fraction * 12));
         }
     }
     public void Start()
     {
         if (!DisplaySprite)
         {
-            var num = (-1000);
             var position = transform.position;
-            position.y = num;
+            position.y = -1000;
             transform.position = position;
         }
         textureWidth = renderer.material.mainTexture.width;
@@ -71,7 +69,6 @@ public class Timer : MonoBehaviour
         pixelWidth = 1f / textureWidth;
         pixelHeight = 1f / textureHeight;
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
-        var vertices = mesh.vertices;
         mesh.uv = uvs;
         SetSprite(spriteID);
     }
@@ -99,16 +96,15 @@ public class Timer : MonoBehaviour
     public void SetSprite(int i)
     {
         spriteID = i;
-        var num = i;
-        var num2 = i / (textureWidth / spriteWidth);
-        var num3 = num * pixelWidth * spriteWidth % textureWidth;
-        var num4 = num2 * pixelHeight * spriteHeight;
-        var num5 = num3 + spriteWidth * pixelWidth;
-        var num6 = num4 + spriteHeight * pixelHeight;
-        uvs[0] = new Vector2(num3, num4);
-        uvs[1] = new Vector2(num5, num4);
-        uvs[2] = new Vector2(num3, num6);
-        uvs[3] = new Vector2(num5, num6);
+        var row = i / (textureWidth / spriteWidth);
+        var u1 = i * pixelWidth * spriteWidth % textureWidth;
+        var v1 = row * pixelHeight * spriteHeight;
+        var u2 = u1 + spriteWidth * pixelWidth;
+        var v2 = v1 + spriteHeight * pixelHeight;
+        uvs[0] = new Vector2(u1, v1);
+        uvs[1] = new Vector2(u2, v1);
+        uvs[2] = new Vector2(u1, v2);
+        uvs[3] = new Vector2(u2, v2);
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
         mesh.uv = uvs;
     }

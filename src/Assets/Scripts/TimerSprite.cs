@@ -41,10 +41,9 @@ public class TimerSprite : MonoBehaviour
     public void FixedUpdate()
     {
         if (EndTime == 0) return;
-        var num = EndTime - StartTime;
-        var num2 = (GameBoard.GameTime - StartTime) / num;
-        var num3 = num2 * 13;
-        SetSprite((int)num3);
+        var duration = EndTime - StartTime;
+        var fraction = (GameBoard.GameTime - StartTime) / duration;
+        SetSprite((int)(fraction * 13));
     }
     public void Start()
     {
@@ -53,7 +52,6 @@ public class TimerSprite : MonoBehaviour
         pixelWidth = 1f / textureWidth;
         pixelHeight = 1f / textureHeight;
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
-        var vertices = mesh.vertices;
         mesh.uv = uvs;
         SetSprite(spriteID);
     }
@@ -81,16 +79,15 @@ public class TimerSprite : MonoBehaviour
     public void SetSprite(int i)
     {
         spriteID = i;
-        var num = i;
-        var num2 = i / (textureWidth / spriteWidth);
-        var num3 = num * pixelWidth * spriteWidth % textureWidth;
-        var num4 = num2 * pixelHeight * spriteHeight;
-        var num5 = num3 + spriteWidth * pixelWidth;
-        var num6 = num4 + spriteHeight * pixelHeight;
-        uvs[0] = new Vector2(num3, num4);
-        uvs[1] = new Vector2(num5, num4);
-        uvs[2] = new Vector2(num3, num6);
-        uvs[3] = new Vector2(num5, num6);
+        var row = i / (textureWidth / spriteWidth);
+        var u1 = i * pixelWidth * spriteWidth % textureWidth;
+        var v1 = row * pixelHeight * spriteHeight;
+        var u2 = u1 + spriteWidth * pixelWidth;
+        var v2 = v1 + spriteHeight * pixelHeight;
+        uvs[0] = new Vector2(u1, v1);
+        uvs[1] = new Vector2(u2, v1);
+        uvs[2] = new Vector2(u1, v2);
+        uvs[3] = new Vector2(u2, v2);
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
         mesh.uv = uvs;
     }

@@ -34,7 +34,6 @@ public class animsprite : MonoBehaviour
         pixelWidth = 1f / textureWidth;
         pixelHeight = 1f / textureHeight;
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
-        var vertices = mesh.vertices;
         mesh.uv = uvs;
         SetSprite(spriteID);
     }
@@ -62,16 +61,15 @@ public class animsprite : MonoBehaviour
     public void SetSprite(int i)
     {
         spriteID = i;
-        var num = i;
-        var num2 = i / (textureWidth / spriteWidth);
-        var num3 = num * pixelWidth * spriteWidth % textureWidth;
-        var num4 = num2 * pixelHeight * spriteHeight;
-        var num5 = num3 + spriteWidth * pixelWidth;
-        var num6 = num4 + spriteHeight * pixelHeight;
-        uvs[0] = new Vector2(num3, num4);
-        uvs[1] = new Vector2(num5, num4);
-        uvs[2] = new Vector2(num3, num6);
-        uvs[3] = new Vector2(num5, num6);
+        var row = i / (textureWidth / spriteWidth);
+        var u1 = i * pixelWidth * spriteWidth % textureWidth;
+        var v1 = row * pixelHeight * spriteHeight;
+        var u2 = u1 + spriteWidth * pixelWidth;
+        var v2 = v1 + spriteHeight * pixelHeight;
+        uvs[0] = new Vector2(u1, v1);
+        uvs[1] = new Vector2(u2, v1);
+        uvs[2] = new Vector2(u1, v2);
+        uvs[3] = new Vector2(u2, v2);
         var mesh = ((MeshFilter)GetComponent(typeof(MeshFilter))).mesh;
         mesh.uv = uvs;
     }
