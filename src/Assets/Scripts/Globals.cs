@@ -56,7 +56,6 @@ public class Globals : UnityEngine.MonoBehaviour
     }
     public virtual void Awake()
     {
-        bool isTrue = true;
         NookMarket = _NookMarket;
         GooglePlay = _GooglePlay;
         AmazonStore = _AmazonStore;
@@ -120,8 +119,7 @@ public class Globals : UnityEngine.MonoBehaviour
         isKongregate = Kongregate;
         if (UseResourceFileConfig)
         {
-            UnityEngine.TextAsset Asset = null;
-            Asset = ((UnityEngine.TextAsset)UnityEngine.Resources.Load("Config"));
+            UnityEngine.TextAsset Asset = ((UnityEngine.TextAsset)UnityEngine.Resources.Load("Config"));
             string t = Asset.text;
             string[] ctx = t.Split("\n"[0]);
             if (ctx[0] == "HD")
@@ -146,7 +144,7 @@ public class Globals : UnityEngine.MonoBehaviour
             rotateCamera = true;
             UnityEngine.Camera.main.orthographicSize = 1 / UnityEngine.Camera.main.aspect / 2;
         }
-        if (rotateCamera == isTrue)
+        if (rotateCamera)
         {
             UnityEngine.Camera.main.transform.rotation = UnityEngine.Quaternion.Euler(0, 0, 90);
             ScreenWidth = UnityEngine.Screen.height;

@@ -24,13 +24,11 @@ public class GlowRotate : UnityEngine.MonoBehaviour
         this.transform.eulerAngles = new UnityEngine.Vector3(0, 0, 0);
         if (attached)
         {
-            float t = attached.transform.position.x;
             UnityEngine.Vector3 positionX = this.transform.localPosition;
-            positionX.x = t;
+            positionX.x = attached.transform.position.x;
             this.transform.localPosition = positionX;
-            float t_0 = attached.transform.position.y;
             UnityEngine.Vector3 positionY = this.transform.localPosition;
-            positionY.y = t_0;
+            positionY.y = attached.transform.position.y;
             this.transform.localPosition = positionY;
         }
         else if (isParent)

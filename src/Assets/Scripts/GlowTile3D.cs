@@ -9,17 +9,14 @@ public class GlowTile3D : UnityEngine.MonoBehaviour
     public UnityEngine.Vector3 scale;
     public virtual void Awake()
     {
-        float t = GameBoard.icon3DWidth;
         UnityEngine.Vector3 scaleZ = this.transform.localScale;
-        scaleZ.z = t;
+        scaleZ.z = GameBoard.icon3DWidth;
         this.transform.localScale = scaleZ;
-        float t_0 = GameBoard.icon3DWidth;
         UnityEngine.Vector3 scaleX = this.transform.localScale;
-        scaleX.x = t_0;
+        scaleX.x = GameBoard.icon3DWidth;
         this.transform.localScale = scaleX;
-        float t_1 = GameBoard.icon3DHeight;
         UnityEngine.Vector3 scaleY = this.transform.localScale;
-        scaleY.y = t_1;
+        scaleY.y = GameBoard.icon3DHeight;
         this.transform.localScale = scaleY;
         scale = this.transform.localScale;
     }

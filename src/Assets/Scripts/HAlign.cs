@@ -8,9 +8,8 @@ public class HAlign : UnityEngine.MonoBehaviour
     public float Position = 1;
     public virtual void Awake()
     {
-        float t = ((this.transform.localPosition.x / 1.3333333f) * Globals.aspect) * Position;
         UnityEngine.Vector3 position = this.transform.localPosition;
-        position.x = t;
+        position.x = ((position.x / 1.3333333f) * Globals.aspect) * Position;
         this.transform.localPosition = position;
     }
     public virtual void Main()

@@ -7,19 +7,16 @@ public class HDTag : UnityEngine.MonoBehaviour
 {
     public virtual void Start()
     {
-        bool isTrue = true;
-        if (!Globals.isTablet || Globals.isKongregate == isTrue)
+        if (!Globals.isTablet || Globals.isKongregate)
         {
-            int hide = -1000;
             UnityEngine.Vector3 hiddenPosition = this.transform.position;
-            hiddenPosition.y = hide;
+            hiddenPosition.y = -1000;
             this.transform.position = hiddenPosition;
         }
-        if (!Globals.isDemo || Globals.isKongregate == isTrue)
+        if (!Globals.isDemo || Globals.isKongregate)
         {
-            float t = this.transform.position.x + 0.4f;
             UnityEngine.Vector3 shiftedPosition = this.transform.position;
-            shiftedPosition.x = t;
+            shiftedPosition.x += 0.4f;
             this.transform.position = shiftedPosition;
         }
     }

@@ -67,8 +67,6 @@ public class MusicScript : MonoBehaviour
 
     public virtual IEnumerator FadeOut()
     {
-        bool baseValue = true;
-
         float v = 1;
         MainGame.playingtrack = -10;
         disturbmusic = false;
@@ -76,11 +74,11 @@ public class MusicScript : MonoBehaviour
         {
             yield return new WaitForSeconds(0.03125f);
             v -= 1.0f / 12.0f;
-            if (disturbmusic == baseValue)
+            if (disturbmusic)
                 v = 0;
             staticAudio.volume = v * multiplier;
         }
-        if (disturbmusic == baseValue)
+        if (disturbmusic)
             staticAudio.volume = v * multiplier;
 
         if (staticGameObject)

@@ -17,19 +17,16 @@ public class NookAdjust : MonoBehaviour
 
             if (Scale.x > 0.01f)
             {
-                float tempy = transform.localScale.x * Scale.x;
                 Vector3 f = transform.localScale;
-                f.x = tempy;
+                f.x *= Scale.x;
                 transform.localScale = f;
 
-                tempy = transform.localScale.y * Scale.y;
                 Vector3 f2 = transform.localScale;
-                f2.y = tempy;
+                f2.y *= Scale.y;
                 transform.localScale = f2;
 
-                tempy = transform.localScale.z * Scale.z;
                 Vector3 f3 = transform.localScale;
-                f3.z = tempy;
+                f3.z *= Scale.z;
                 transform.localScale = f3;
             }
         }

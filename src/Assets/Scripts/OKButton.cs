@@ -18,8 +18,7 @@ public class OKButton : MonoBehaviour
     {
 
         if (Globals.isTablet && allowscale) {
-            float sc = 0.8f;
-            transform.localScale = transform.localScale * sc;
+            transform.localScale = transform.localScale * 0.8f;
         }
 
     }

@@ -14,14 +14,12 @@ public class Pixelperfect : MonoBehaviour
     // Update is called once per frame
     public virtual void Update()
     {
-        bool yeah = true;
-
         if (Application.isPlaying ) {
             //Done automatically at editor time, but no need/can't at runtime
             enabled = false;
             return;
         }
-        Transform bleh = transform.parent;
+        Transform parent = transform.parent;
         transform.parent = null;
 
 
@@ -40,7 +38,7 @@ public class Pixelperfect : MonoBehaviour
 		VirtualWidth = 1024;
 
 
-        if (Auto == yeah)
+        if (Auto)
         {
             originalWidth = renderer.sharedMaterial.mainTexture.width;
             originalHeight = renderer.sharedMaterial.mainTexture.height;
@@ -49,19 +47,15 @@ public class Pixelperfect : MonoBehaviour
         float SourcePixelsPerUnit = (originalHeight) / VirtualHeight;
 
         aspect = originalWidth / originalHeight;
-		float tempVar = 1 / VirtualHeight * originalHeight * Size;
-
 		Vector3 f = transform.localScale;
-		f.y = tempVar;
+		f.y = 1 / VirtualHeight * originalHeight * Size;
 		transform.localScale = f;
 
-		float tempVar2 = 1 /VirtualHeight * originalWidth / animationFrames * Size;
-
 		Vector3 f2 = transform.localScale;
-        f2.x = tempVar2;
+        f2.x = 1 /VirtualHeight * originalWidth / animationFrames * Size;
 		transform.localScale = f2;
 
-        transform.parent = bleh;
+        transform.parent = parent;
 
     }
 

@@ -15,13 +15,11 @@ public class PlayAreaResizer : MonoBehaviour
 
     public virtual void init()
     {
-        float f1 = SideBar.GameAreaCentreX;
         Vector3 f2 = transform.position;
-        f2.x = f1;
+        f2.x = SideBar.GameAreaCentreX;
         transform.position = f2;
-        float f3 = SideBar.GameAreaWidth;
         Vector3 f4 = transform.localScale;
-        f4.x = f3;
+        f4.x = SideBar.GameAreaWidth;
         transform.localScale = f4;
     }
 
@@ -38,21 +36,17 @@ public class PlayAreaResizer : MonoBehaviour
         startpos.z = 19.0f;
 
 
-		float yiouzh = Width/Height;
 		Vector3 f = transform.localScale;
-		f.z = yiouzh;
+		f.z = Width/Height;
 		transform.localScale = f;
-		float tempyf = transform.localScale.y / Height;
 		Vector3 f2 = transform.localScale;
-		f2.y = tempyf;
+		f2.y /= Height;
 		transform.localScale = f2;
-		float tempyx = transform.localScale.z / Width;
 		Vector3 f3 = transform.localScale;
-		f3.z = tempyx;
+		f3.z /= Width;
 		transform.localScale = f3;
-        float tempyx2 = -transform.localScale.z;
 		Vector3 f4 = transform.localScale;
-		f4.x = tempyx2;
+		f4.x = -f4.z;
 		transform.localScale = f4;
         transform.localScale = transform.localScale * fullsize;
 
@@ -60,20 +54,17 @@ public class PlayAreaResizer : MonoBehaviour
 
 
 
-        GameObject oh = GameObject.Find("GameBoard");
-        GameBoard oho = (GameBoard)oh.GetComponent(typeof(GameBoard));
+        GameObject gameBoardObject = GameObject.Find("GameBoard");
+        GameBoard gameBoardScript = (GameBoard)gameBoardObject.GetComponent(typeof(GameBoard));
 
-        float tempyi_z = transform.localScale.z * (GameBoard.levelWidth + 2) * 1.1f;
         Vector3 f5 = transform.localScale;
-        f5.z = tempyi_z;
+        f5.z = f5.z * (GameBoard.levelWidth + 2) * 1.1f;
         transform.localScale = f5;
-        float tempyi = transform.localScale.y * (GameBoard.levelHeight + 2) * 1.1f;
         Vector3 f6 = transform.localScale;
-        f6.y = tempyi;
+        f6.y = f6.y * (GameBoard.levelHeight + 2) * 1.1f;
         transform.localScale = f6;
-        float tempyj = -transform.localScale.z;
         Vector3 f7 = transform.localScale;
-        f7.x = tempyj;
+        f7.x = -f7.z;
         transform.localScale = f7;
 
 
