@@ -35,8 +35,7 @@ public class Fader : MonoBehaviour
 				LoadSign.renderer.material.SetColor("_TintColor", new Color(0.5f,0.5f,0.5f,alpha/2));
 			}
 			
-		float y = 0.5f;
-		Vector3 _ = LoadSign.transform.position; _.y = y; LoadSign.transform.position = _;
+		Vector3 signPosition = LoadSign.transform.position; signPosition.y = 0.5f; LoadSign.transform.position = signPosition;
 		}
 		
 		
@@ -54,13 +53,13 @@ public class Fader : MonoBehaviour
 				
 		if(alpha < 0.02f)
 			{
-				int _3 = -100; Vector3 _2 = FaderGO.transform.localPosition; _2.y = _3; FaderGO.transform.localPosition = _2;
+				Vector3 faderPosition = FaderGO.transform.localPosition; faderPosition.y = -100; FaderGO.transform.localPosition = faderPosition;
 				if(LoadSign)
-					{ int _1 = -100; Vector3 _0 = LoadSign.transform.localPosition; _0.y = _1; LoadSign.transform.localPosition = _0; }
+					{ Vector3 signPosition = LoadSign.transform.localPosition; signPosition.y = -100; LoadSign.transform.localPosition = signPosition; }
 			}
 		else
 			{
-				int _5 = 0; Vector3 _4 = FaderGO.transform.localPosition; _4.y = _5; FaderGO.transform.localPosition = _4;
+				Vector3 faderPosition = FaderGO.transform.localPosition; faderPosition.y = 0; FaderGO.transform.localPosition = faderPosition;
 				FaderGO.renderer.materials[0].SetColor("_TintColor", new Color(0.5f,0.5f,0.5f,alpha));
 			}
 	}

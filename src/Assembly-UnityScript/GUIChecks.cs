@@ -19,8 +19,6 @@ public class GUIChecks : MonoBehaviour
 	
 	public virtual void Update ()
 	{
-		var anyOnGUI = true;
-		
 		EscapePressed = false;
 		
 	var isClicked = false;
@@ -51,7 +49,7 @@ public class GUIChecks : MonoBehaviour
 				}
 			}
 				
-		if (isClicked == anyOnGUI) FocusFree = false;
+		if (isClicked) FocusFree = false;
 		if (!isClicked) FocusFree = true;
 	}
 }

@@ -45,14 +45,14 @@ public class BuildSettingsGO : MonoBehaviour {
 	
 	public string GetBundleName() {
 		string bundleName = BaseBundleName;
-		if ((BuildIDevice)) {
+		if (BuildIDevice) {
 			bundleName = iOSBaseBundleName;
-			if ((BuildHD)) bundleName = bundleName + iOSTabletBundleAppend;
-			if ((BuildDemo)) bundleName = bundleName + iOSDemoBundleAppend;
+			if (BuildHD) bundleName = bundleName + iOSTabletBundleAppend;
+			if (BuildDemo) bundleName = bundleName + iOSDemoBundleAppend;
 		}
 		else {
-			if ((BuildHD)) bundleName = bundleName + TabletBundleAppend;
-			if ((BuildDemo)) bundleName = bundleName + DemoBundleAppend;
+			if (BuildHD) bundleName = bundleName + TabletBundleAppend;
+			if (BuildDemo) bundleName = bundleName + DemoBundleAppend;
 		}
 		
 		Debug.Log("Build name: " + bundleName);
