@@ -7,7 +7,6 @@ public class TabletUIScaler : UnityEngine.MonoBehaviour
 	}
 	public virtual void  Awake()
 	{
-		float scale = 0.6f;
-		transform.localScale = transform.localScale * scale;
+		transform.localScale = transform.localScale * 0.6f;
 	}
 }

@@ -21,7 +21,7 @@ public class TargetWatcher : UnityEngine.MonoBehaviour
 	public virtual void  Activate()
 	{
 		MainGame.PlaySFX(TriggerSound);
-		UnityEngine.GameObject trig = (UnityEngine.GameObject)UnityEngine.Object.Instantiate(TriggerParticle, transform.position, UnityEngine.Quaternion.identity);
+		UnityEngine.Object.Instantiate(TriggerParticle, transform.position, UnityEngine.Quaternion.identity);
 		((TargetWatcher)this.GetComponent(typeof(TargetWatcher))).enabled = false;
 	}
 }

@@ -15,10 +15,10 @@ public class Texture3D : UnityEngine.MonoBehaviour
 	public virtual void  Start()
 	{
 		texture = this.renderer.material.mainTexture;
-		float iOSWidth = texture.width;
-		float iOSHeight = texture.height;
+		float textureWidth = texture.width;
+		float textureHeight = texture.height;
 		UnityEngine.Vector3 scale = transform.localScale;
-		scale.x = transform.localScale.y * (iOSWidth / iOSHeight);
+		scale.x = transform.localScale.y * (textureWidth / textureHeight);
 		transform.localScale = scale;
 		transform.localScale = transform.localScale * Scale;
 	}

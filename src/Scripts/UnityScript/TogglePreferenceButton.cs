@@ -13,29 +13,26 @@ public class TogglePreferenceButton : UnityEngine.MonoBehaviour
 	}
 	public virtual void  Start()
 	{
-		var enabled = true;
 		mainGame = UnityEngine.GameObject.Find("MainGame");
 		int defvalue = 0;
 		if (value) defvalue = 1;
 		int gvalue = UnityEngine.PlayerPrefs.GetInt(preferenceName, defvalue);
 		value = true;
 		if (gvalue != 1) value = false;
-		if (value == enabled) this.renderer.material.mainTexture = OnTexture; else this.renderer.material.mainTexture = OffTexture;
+		if (value) this.renderer.material.mainTexture = OnTexture; else this.renderer.material.mainTexture = OffTexture;
 	}
 	public virtual void  Update()
 	{
-		var enabled = true;
 		int defvalue = 0;
 		if (value) defvalue = 1;
 		int gvalue = UnityEngine.PlayerPrefs.GetInt(preferenceName, defvalue);
 		value = true;
 		if (gvalue != 1) value = false;
-		if (value == enabled) this.renderer.material.mainTexture = OnTexture; else this.renderer.material.mainTexture = OffTexture;
+		if (value) this.renderer.material.mainTexture = OnTexture; else this.renderer.material.mainTexture = OffTexture;
 	}
 	public virtual void  OnClicked()
 	{
-		var enabled = true;
-		if (value == enabled) {
+		if (value) {
 			value = false;
 			this.renderer.material.mainTexture = OffTexture;
 			UnityEngine.PlayerPrefs.SetInt(preferenceName, 0);

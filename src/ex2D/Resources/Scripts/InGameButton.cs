@@ -37,14 +37,13 @@ public class InGameButton : MonoBehaviour
 	
 	public IEnumerator OnClicked()
 	{
-		bool TRUE=true;
 		yield return new WaitForSeconds(actionDelay);
 		if(FuncCall != string.Empty)
 		   	if(Time.time > lastClicked + 1)
 			{
 				TargetObject.SendMessage(FuncCall);
 				lastClicked = Time.time;
-				if(SingleClick == TRUE)
+				if(SingleClick)
 					lastClicked = Time.time + 10000;
 			}
 	}
@@ -60,9 +59,8 @@ public class InGameButton : MonoBehaviour
 	
 	public void Hide()
 	{
-		int HideNumber = -1000;
 		Vector3 v = transform.position;
-		transform.position = v = new  Vector3 (v.x,v.y,HideNumber);
+		transform.position = new  Vector3 (v.x,v.y,-1000);
 		
 	}
 	

@@ -10,9 +10,8 @@ public class LITETag : MonoBehaviour
 		
 		if(!Globals.isDemo && !Globals.isKongregate && !Globals.LiteVersion)
 		{
-			int ratatata = -1000;
 			Vector3 v = transform.position;
-			transform.position =  v =  new Vector3(v.x,ratatata,v.z);
+			transform.position = new Vector3(v.x,-1000,v.z);
 		}
 	}
 	

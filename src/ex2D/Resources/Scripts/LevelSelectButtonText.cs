@@ -6,10 +6,9 @@ public class LevelSelectButtonText : MonoBehaviour
 {
 	public void SetText(int i)
 	{
-		exSpriteFont fonRep;
-		fonRep = (exSpriteFont)GetComponent("exSpriteFont");
-		if(fonRep)
-			fonRep.text = i.ToString();
+		exSpriteFont font = (exSpriteFont)GetComponent("exSpriteFont");
+		if(font)
+			font.text = i.ToString();
 	}
 	
 	//the level buttons are sent SetValue
