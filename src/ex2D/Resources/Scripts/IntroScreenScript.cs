@@ -60,9 +60,8 @@ public class IntroScreenScript : MonoBehaviour
 		GameObject mainGame = GameObject.Find("MainGame");
 		if(mainGame!=null)
 		{
-			int Hide = 1000;
 			Vector3 v = load.transform.position;
-			load.transform.position = v = new  Vector3 (v.x,Hide,v.z);
+			load.transform.position = new  Vector3 (v.x,1000,v.z);
 			
 			Destroy(GraphicObject);
 			Destroy(gameObject);
@@ -78,8 +77,6 @@ public class IntroScreenScript : MonoBehaviour
 	
 	public void Update()
 	{
-		bool TRUE = true ;
-		bool FALSE = false ;
 		
 		
 		if (started)
@@ -88,23 +85,22 @@ public class IntroScreenScript : MonoBehaviour
 			if(Input.touchCount > 0 || Input.GetMouseButton(0))
 			{
 				StartTime = -1000;
-				FadeOut = TRUE;
+				FadeOut = true;
 				FadeStartTime = -1000;
 			}
 			
 			if(Time.time - StartTime > 1)
 			{
-				MainGameLoaded = TRUE;
+				MainGameLoaded = true;
 			}
 			
-			if(loaded==TRUE)
+			if(loaded)
 				FinishLoading();
 			
-			if( Time.time - FadeStartTime > 1 && FadeOut == TRUE && loaded == FALSE)
+			if( Time.time - FadeStartTime > 1 && FadeOut && !loaded)
 			{
-				int WIDTH = 1000;
 				Vector3 v = GraphicObject.transform.position;
-				GraphicObject.transform.position = v = new Vector3(v.x,WIDTH,v.z);
+				GraphicObject.transform.position = new Vector3(v.x,1000,v.z);
 				loaded = true;
 				ProcessLoading();
 	
@@ -112,9 +108,9 @@ public class IntroScreenScript : MonoBehaviour
 				
 			}
 			
-			if(Time.time - StartTime > 2 && FadeOut == FALSE)
+			if(Time.time - StartTime > 2 && !FadeOut)
 			{
-				FadeOut = TRUE;
+				FadeOut = true;
 				FadeStartTime = Time.time;
 			}
 		}
@@ -140,51 +136,42 @@ public class IntroScreenScript : MonoBehaviour
 	
 	public void OnGUI()
 	{
-		bool FALSE = false;
 		
 		if(!started)
 			StartTime = Time.time;
 		
-		if(loaded == FALSE)
-			if(FadeOut == FALSE)
+		if(!loaded)
+			if(!FadeOut)
 			{
 				GUI.color = Color.black;
-				int r = 29;
 				Color c = GUI.color;
-				c.r = r / 255f;
+				c.r = 29 / 255f;
 				GUI.color = c;
-				int g = 75;
 				c = GUI.color;
-				c.g = g / 255f;
+				c.g = 75 / 255f;
 				GUI.color = c;
-				int b = 5;
 				c = GUI.color;
-				c.b = b / 255f;
+				c.b = 5 / 255f;
 				GUI.color = c;
-				float a = Mathf.Lerp(1,0,(Time.time-StartTime)/1);
 				c = GUI.color;
-				c.a = a;
+				c.a = Mathf.Lerp(1,0,(Time.time-StartTime)/1);
 				GUI.color = c;
 				GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height),theTexture);
 			}
 			else
 			{
 				GUI.color = Color.black;
-				int r = 29;
 				Color c = GUI.color;
-				c.r = r / 255f;
+				c.r = 29 / 255f;
 				GUI.color = c;
-				int g = 75;
 				c = GUI.color;
-				c.g = g / 255f;
+				c.g = 75 / 255f;
 				GUI.color = c;
-				int b = 5;
 				c = GUI.color;
-				c.b = b / 255f;
+				c.b = 5 / 255f;
 				GUI.color = c;
-				float a = Mathf.Lerp(0,1,(Time.time-FadeStartTime)/1);
 				c = GUI.color;
-				c.a = a;
+				c.a = Mathf.Lerp(0,1,(Time.time-FadeStartTime)/1);
 				GUI.color = c;
 				GUI.DrawTexture(new Rect(0,0,Screen.width,Screen.height),theTexture);
 			}
