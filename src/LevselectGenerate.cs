@@ -190,18 +190,18 @@ public class LevselectGenerate : MonoBehaviour {
 		}
 		
 		for (int i = 0; i < maxlevel; i++) {
-			GameObject g = prefab;
-			GameObject un = prefabunvisited;
+			GameObject visited = prefab;
+			GameObject unvisited = prefabunvisited;
 			if(MainGame.GetBackgroundId(i) != MainGame.GetBackgroundId(i+1))
 			{
-				g = prefabSpecial;
-				un = prefabunvisitedSpecial;
+				visited = prefabSpecial;
+				unvisited = prefabunvisitedSpecial;
 			}
 			GameObject level = null;
 			if (i < MainGame.MaxLevel) // max level is the maximum level reached so far, independent of the other levels
 			{
 				
-				level = (GameObject)Instantiate(g, transform.position, Quaternion.identity);
+				level = (GameObject)Instantiate(visited, transform.position, Quaternion.identity);
 				
 							
 				if (i == MainGame.NextLevel - 1)
@@ -211,43 +211,37 @@ public class LevselectGenerate : MonoBehaviour {
 					scale = level.transform.localScale * str;
 					level.transform.localScale = level.transform.localScale * 1.3f;
 
-					float zVal = level.transform.position.z - 0.1f;
 					var pos = level.transform.position;
 					
 					// move up scale + z
 					
-					pos.z = zVal;
+					pos.z -= 0.1f;
 					
 					level.transform.position = pos;
 				}
 			}
 			else {
 				
-				level = (GameObject)Instantiate(un, transform.position, Quaternion.identity);
+				level = (GameObject)Instantiate(unvisited, transform.position, Quaternion.identity);
 			}
 			
 			level.transform.rotation = Quaternion.identity;
 			
-			float xVal = transform.position.x + offset + (i % spaces) * spacing * str;
+			var xpos1 = level.transform.position; xpos1.x = transform.position.x + offset + (i % spaces) * spacing * str; level.transform.position = xpos1;
 			
-			var xpos1 = level.transform.position; xpos1.x = xVal; level.transform.position = xpos1;
-			
-			float zVal1 = transform.position.z - 1;
 			var pos1 = level.transform.position;
 			
 			// move up 1z
 			
-			pos1.z = zVal1;
+			pos1.z = transform.position.z - 1;
 			
 			level.transform.position = pos1;
 			
-			float yVal = level.transform.position.y + offsetY - i / spaces * spacing * str;
-			
 			var pos2 = level.transform.position;
 			
-			// move up yVal
+			// move to its row
 			
-			pos2.y = yVal;
+			pos2.y = pos2.y + offsetY - i / spaces * spacing * str;
 			
 			level.transform.position = pos2;
 			
@@ -261,15 +255,13 @@ public class LevselectGenerate : MonoBehaviour {
 			// give buttons the right depth relative to camera
 			level.transform.position = this.gameObject.transform.position + (Vector3)GetCoords(i);
 			
-			var newZ = 15;
-			var pos3 = level.transform.position; pos3.z = newZ; level.transform.position = pos3;
+			var pos3 = level.transform.position; pos3.z = 15; level.transform.position = pos3;
 			
 			if(i == MainGame.MaxLevel-1)
 			{
 				Sparkle = (GameObject)Instantiate(SparklePrefab,level.transform.position+new Vector3(-0.02f,0,0),Quaternion.identity);
 				
-				var z = -1000;
-				var pos4 = Sparkle.transform.position; pos4.z = z; Sparkle.transform.position = pos4;
+				var pos4 = Sparkle.transform.position; pos4.z = -1000; Sparkle.transform.position = pos4;
 			}
 			
 			level.transform.parent = bkg.transform;
@@ -284,11 +276,9 @@ public class LevselectGenerate : MonoBehaviour {
 		
 		if(!Globals.isTablet || Globals.NookBuild)
 		{
-			var newyscale = bkg.transform.localScale.y*0.95f;
-			var pos5 = bkg.transform.localScale; pos5.y = newyscale; bkg.transform.localScale = pos5;
+			var bkgScale = bkg.transform.localScale; bkgScale.y *= 0.95f; bkg.transform.localScale = bkgScale;
 			
-			var posz = bkg.transform.localPosition.z+0.03f;
-			var poz = bkg.transform.localPosition; poz.z = posz; bkg.transform.localPosition = poz;
+			var bkgPosition = bkg.transform.localPosition; bkgPosition.z += 0.03f; bkg.transform.localPosition = bkgPosition;
 		}
 	}
 	
@@ -302,9 +292,7 @@ public class LevselectGenerate : MonoBehaviour {
 		if (FurthestLevel) {
 			// pulse the next level's button
 			FurthestLevel.transform.localScale = scale * (3 + Mathf.Sin(Time.time * 6 ) * 0.5f) * buttonsize;
-			float newZ = 14.8f;
-			
-			var pos = FurthestLevel.transform.position; pos.z = newZ; FurthestLevel.transform.position = pos;
+			var pos = FurthestLevel.transform.position; pos.z = 14.8f; FurthestLevel.transform.position = pos;
 		}
 
 	}

@@ -34,28 +34,28 @@ public class MagicScript : MonoBehaviour {
 	}
 	
 	
-	public virtual void SetValue (float i2) {
+	public virtual void SetValue (float value) {
 		
-		if (i2 >= 1)
+		if (value >= 1)
 		{
-			i2 = 1;
+			value = 1;
 			Sparkles.SetActiveRecursively(true);
 		}
 		else
 			Sparkles.SetActiveRecursively(false);
 		
-		if (i2 < 0)
-			i2 = 0;
+		if (value < 0)
+			value = 0;
 		
-		float v = i2;
+		float v = value;
 		
-		if (i2 == 0)
+		if (value == 0)
 			v = 0;
 		
-		if (i2 > 0.999f)
+		if (value > 0.999f)
 			v = 1;
 		
-		PlayerPrefs.SetFloat("MagicLevel", i2);
+		PlayerPrefs.SetFloat("MagicLevel", value);
 		
 		spriteManager.gameObject.transform.position = new Vector3(0,0,0);
 		
@@ -66,8 +66,8 @@ public class MagicScript : MonoBehaviour {
 		
 		topSprite.SetUVs(0,(int)(SpriteHeight-topoffset),(int)(SpriteWidth/2),(int)SpriteHeight);
 		
-		float xVal = startPos.y + v*0.2f;
-		var pos = topObject.transform.position; pos.y = xVal; topObject.transform.position = pos;
+		float topY = startPos.y + v*0.2f;
+		var pos = topObject.transform.position; pos.y = topY; topObject.transform.position = pos;
 		
 
 		float shiftBottom = startPos.y - (1-v)*0.2f;

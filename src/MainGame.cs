@@ -339,7 +339,6 @@ public partial class MainGame : MonoBehaviour
 		yield return new WaitForSeconds(0.25f);
 
 		//wait for countdown to finish
-		bool introhappening = false;
 		 while (go != null ) yield return new WaitForSeconds(0.1f); //wait for it to kill itself
 		yield return StartCoroutine(SetBackground(20));
 		Time.timeScale = 1;
@@ -664,12 +663,11 @@ public partial class MainGame : MonoBehaviour
 
 	public virtual IEnumerator ViewCredits ()
 	{
-		bool uselessindicator = true;
 		
 		InCredits = true;
 		EnterDialog();
 		int musicid = playingtrack;
-		if(GameBoard.gameStarted == uselessindicator) PauseMenu.BroadcastMessage("SlideOut");
+		if(GameBoard.gameStarted) PauseMenu.BroadcastMessage("SlideOut");
 		
 		if(playingtrack != 13) MusicScript.FadeMusicOut();
 		FadeOut();
@@ -719,9 +717,8 @@ public partial class MainGame : MonoBehaviour
 	public virtual IEnumerator ViewOptions ()
 	{
 		
-		bool uselessindicator = true;
 		EnterDialog();
-		if(GameBoard.gameStarted == uselessindicator) PauseMenu.BroadcastMessage("SlideOut");
+		if(GameBoard.gameStarted) PauseMenu.BroadcastMessage("SlideOut");
 		FadeOut();
 	
 		yield return new WaitForSeconds(Globals.FadeOutTime);
@@ -736,17 +733,15 @@ public partial class MainGame : MonoBehaviour
 		}
 		
 		Vector3 v = options.transform.position;
-		float uselessreal = 3.25f;
-		v.z = uselessreal;
+		v.z = 3.25f;
 		options.transform.position = v;
 		v = options.transform.position;
-		float uselessreal2 = 0.5f;
-		v.y = uselessreal2;
+		v.y = 0.5f;
 		options.transform.position = v;
 	
 		FadeIn();
 	
-		while(options != null || InCredits == uselessindicator)
+		while(options != null || InCredits)
 		{
 			yield return new WaitForSeconds(0.1f);
 			
@@ -754,12 +749,10 @@ public partial class MainGame : MonoBehaviour
 			
 			if(options)
 			{
-				float uselessreal3 = 3.25f;
-				v.z = uselessreal3;
+				v.z = 3.25f;
 				options.transform.position = v;
 				v = options.transform.position;
-				float uselessreal4 = 0.5f;
-				v.y = uselessreal4;
+				v.y = 0.5f;
 				options.transform.position = v;
 							
 			}
@@ -770,7 +763,7 @@ public partial class MainGame : MonoBehaviour
 		
 		yield return new WaitForSeconds(Globals.FadeOutTime);
 		
-		if(GameBoard.gameStarted == uselessindicator)
+		if(GameBoard.gameStarted)
 		{
 			Dim();
 			PauseMenu.BroadcastMessage("SlideIn");
@@ -790,15 +783,14 @@ public partial class MainGame : MonoBehaviour
 	
 	public virtual IEnumerator _OptionsClosed ()
 	{
-		bool uselessindicator = true;
 		FadeOut();
 		
 		yield return new WaitForSeconds(Globals.FadeOutTime);
 		
-		if(GameBoard.gameStarted == uselessindicator) Dim(); else FadeIn();
+		if(GameBoard.gameStarted) Dim(); else FadeIn();
 	
 	
-		if(GameBoard.gameStarted == uselessindicator)PauseMenu.BroadcastMessage("SlideIn");
+		if(GameBoard.gameStarted)PauseMenu.BroadcastMessage("SlideIn");
 		
 	
 	}
@@ -1072,8 +1064,7 @@ public partial class MainGame : MonoBehaviour
 	{
 		camPosX = Camera.main.transform.position.x;
 		Vector3 v = Camera.main.transform.position;
-		int outsideX = 20;
-		v.x = outsideX;
+		v.x = 20;
 		Camera.main.transform.position = v;
 	}
 	
@@ -1173,10 +1164,9 @@ public virtual IEnumerator SetBackground (int i)
 		
         GameObject go = GameObject.Find ("BKG");
 		
-        GameObject DeleteObj = go;
-        if (DeleteObj)
+        if (go)
         {
-            DestroyImmediate(DeleteObj);
+            DestroyImmediate(go);
         }
 		
 		yield return new WaitForSeconds(0.1f);
@@ -1186,23 +1176,22 @@ public virtual IEnumerator SetBackground (int i)
 		
 		//load new background
 		
-		int actualbkg = i;
-		string st = "Background"+actualbkg.ToString();
+		string sceneName = "Background"+i.ToString();
 		
 		//Hack to make the outro thingamy work
-		if(actualbkg == 25)
+		if(i == 25)
 		{
-			if(!Globals.isTablet) st = "background26";
+			if(!Globals.isTablet) sceneName = "background26";
 			
-			st = "Background26_android";
+			sceneName = "Background26_android";
 			
-			if(Globals.isTablet) st = "Background26_androidtablet";
+			if(Globals.isTablet) sceneName = "Background26_androidtablet";
 		}
 		
 		
 		
 		
-			Application.LoadLevelAdditive(st);
+			Application.LoadLevelAdditive(sceneName);
 		
 		
         GameObject newgo = GameObject.Find ("BKG");
@@ -1217,13 +1206,11 @@ public virtual IEnumerator SetBackground (int i)
         newgo.transform.position = Camera.main.transform.position;
         Vector3 v = newgo.transform.position;
 		
-		int a = 29;
-		v.z = a;
+		v.z = 29;
 		newgo.transform.position = v;
 		newgo.transform.position = v;
 		
-		float uselessreal2 = 0.5f;
-		v.y = uselessreal2;
+		v.y = 0.5f;
 		newgo.transform.position = v;
 		
 		//now fix
@@ -1237,8 +1224,7 @@ public virtual IEnumerator SetBackground (int i)
 		{
 		Vector3 vscale = newgo.transform.localScale;
 		
-		float uselessreal = vscale.x / 1.3333334f;
-		vscale.y = uselessreal;
+		vscale.y = vscale.x / 1.3333334f;
 		
 		newgo.transform.localScale = vscale;
 		}
@@ -1261,8 +1247,7 @@ public virtual IEnumerator SetBackground (int i)
 		if(BackgroundID == 25 || BackgroundID == 26)
 		{
 			
-			int d = 12;
-			v.z = d;
+			v.z = 12;
 			newgo.transform.position = v;
 			
 		}
