@@ -590,9 +590,8 @@ using System.Collections;
 		
 		calcBoardSizes();
 		
-		float newbs = 0.5f;
 		Vector3 newboardpos = boardObject.transform.position;
-		newboardpos.y = newbs;
+		newboardpos.y = 0.5f;
 		boardObject.transform.position = newboardpos;
 		
 		calcBoardSizes();
@@ -1238,9 +1237,8 @@ using System.Collections;
 					slidepos.y = 0.0013f;
 					go.transform.localScale = slidepos;
 					
-					int objz = 8;
 					slidepos = go.transform.position;
-					slidepos.z = objz;
+					slidepos.z = 8;
 					go.transform.position = slidepos;
 					
 				}
@@ -1682,9 +1680,8 @@ using System.Collections;
 				go2.transform.localScale = gameBoardBKG[x,y].transform.localScale;
 				((BasicTile3DFixedScale)go2.GetComponent(typeof(BasicTile3DFixedScale))).Attach(gameBoard[x,y]);
 				
-				float objz = 4.2f;
 				slidepos = go2.transform.position;
-				slidepos.z = objz;
+				slidepos.z = 4.2f;
 				go2.transform.position = slidepos;
 				
 				go2.transform.parent = SpriteManagerParent.transform;
@@ -1706,10 +1703,9 @@ using System.Collections;
 				((GlowRotate)go.GetComponent(typeof(GlowRotate))).Attach(gameBoard[x,y]);
 				go.transform.localPosition = new Vector3(0,0,-0.2f);
 				
-				int objz=8;
 				
 				slidepos = go.transform.position;
-				slidepos.z = objz;
+				slidepos.z = 8;
 				go.transform.position = slidepos;
 				
 				go.transform.localScale = new Vector3(2.3f,2.3f,0);
@@ -2522,12 +2518,7 @@ using System.Collections;
 			matches += (cellsremoved);
 			
 			//bonus increasingly bigger as cells accumulate
-			int exsc = ((cellsremoved-1)/3);
-			chainBonus += exsc+1;
-			
-			float baseValue = 10;
-			
-			if(cellsremoved-3 > 0)baseValue = 10*(cellsremoved-3);
+			chainBonus += ((cellsremoved-1)/3)+1;
 			
 			TriggerSFX(ScoreSound);
 			
@@ -3363,7 +3354,7 @@ using System.Collections;
 	{
 		HintManager.DestroyHint();
 		int bonus = 0;
-		int gbcl = 0;
+		int clickedBonus = 0;
 		
 		bool bonusActed = false, isHolding = false;
 		
@@ -3374,7 +3365,7 @@ using System.Collections;
 		{
 			bonus = gameBoardId[(int)pos.x,(int)pos.y];
 			
-			gbcl = bonus;
+			clickedBonus = bonus;
 			//a random bonus is picked from the santa bonus
 			if(bonus == BONUS_SANTA)
 				while(bonus == BONUS_SANTA)
@@ -3406,7 +3397,7 @@ using System.Collections;
 			
 			Debug.Log("Clicked a holding bonus");
 		
-			if(gbcl == BONUS_SANTA)
+			if(clickedBonus == BONUS_SANTA)
 			{
 				ReplaceCell(pos,bonus);
 				hasLanded[(int)pos.x,(int)pos.y] = true;
@@ -3480,9 +3471,7 @@ using System.Collections;
 					
 					if(validCell(cellx+x, celly+y) && gameBoard[cellx+x, celly+y] != null)
 					{
-						GameObject bingeffect2 = (GameObject)Instantiate(MatchParticles,gameBoard[cellx+x, celly+y].transform.position + (new Vector3(0, 0, -0.1f)), Quaternion.identity);
-						
-						BasicTile3D match1 = (BasicTile3D)gameBoard[cellx+x, celly+y].GetComponent(typeof(BasicTile3D));
+						Instantiate(MatchParticles,gameBoard[cellx+x, celly+y].transform.position + (new Vector3(0, 0, -0.1f)), Quaternion.identity);
 					}
 				}
 			}
@@ -3667,7 +3656,7 @@ using System.Collections;
 					if(x==0 || y==0)
 							if(gameBoard[cellx+x, celly+y] != null)
 							{
-								GameObject bingeffect0 = (GameObject)Instantiate(MatchParticles,gameBoard[cellx+x, celly+y].transform.position + (new Vector3(0, 0, -0.1f)), Quaternion.identity);
+								Instantiate(MatchParticles,gameBoard[cellx+x, celly+y].transform.position + (new Vector3(0, 0, -0.1f)), Quaternion.identity);
 								
 								BasicTile3D tempScript = (BasicTile3D)gameBoard[cellx+x, celly+y].GetComponent(typeof(BasicTile3D));
 								

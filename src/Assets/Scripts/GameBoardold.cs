@@ -645,7 +645,6 @@ public class GameBoardold : MonoBehaviour {
 	
 	public static bool LevelLoading = false;
 	public virtual void calcBoardSizes() {
-		bool onTablet = true;
 		
 		float origWidth = levelWidth;
 		float origHeight = levelHeight;
@@ -675,7 +674,7 @@ public class GameBoardold : MonoBehaviour {
 		icon3DWidth = boardObject.transform.localScale.x/(loadedWidth+1);
 		icon3DHeight = boardObject.transform.localScale.y/(loadedHeight+1);
 		
-		if(Globals.isTablet == onTablet)
+		if(Globals.isTablet)
 		{
 			icon3DWidth = 	0.0859375f;
 			icon3DHeight =  icon3DWidth;
@@ -863,8 +862,7 @@ public class GameBoardold : MonoBehaviour {
 	//Swaps the contents of two cells
 	public virtual void validateSwap(int x,int y,int tx,int ty,bool validate) 
 	{
-		bool show = true;
-		if(validate == show)
+		if(validate)
 		{
   			GameObject tempgo = null;
 			int tempid;
@@ -1568,7 +1566,6 @@ public class GameBoardold : MonoBehaviour {
 	
 	public virtual bool cellIsClickable(int x,int y) {
 		
-		bool blank = true;
 		
 		if(x < 0 || y < 0 || x > levelWidth || y > levelHeight) 	{
 			return false;
@@ -1582,7 +1579,7 @@ public class GameBoardold : MonoBehaviour {
 		else if(hasLanded[x,y] == false) {
 			return false;
 		}
-		else if(cellMoving[x,y] == blank) {
+		else if(cellMoving[x,y]) {
 			return false;
 		}
 		else if(LevelLoading == false && gameBoardScript[x,y].GetLife() > 0) {
@@ -1607,7 +1604,6 @@ public class GameBoardold : MonoBehaviour {
 	
 	//Generates a random bonus, using the bonuses that have been selected for this level
 	public virtual int getRandomBonusId() {
-		bool OK = true;
 		bool found = false;
 		int i;
 		
@@ -1618,7 +1614,7 @@ public class GameBoardold : MonoBehaviour {
 		{
 			r = ((int)UnityEngine.Random.Range(0,useTiles));
 			
-			if(CanBonusBeUsed(BonusesInUse[r]) == OK)
+			if(CanBonusBeUsed(BonusesInUse[r]))
 				found = true;
 		}
 		
@@ -1807,7 +1803,6 @@ public class GameBoardold : MonoBehaviour {
 	}
 	
 	public virtual void generateTile(int x,int y,int itemID,bool forceBonus) {
-		bool allow = true;
 		
 		gameBoardId[x,y] = -1;
 		
@@ -1824,7 +1819,7 @@ public class GameBoardold : MonoBehaviour {
 			
 			i2 = getRenderPosition(x,y).x;
 			
-			if(LevelLoading || forceBonus == allow)
+			if(LevelLoading || forceBonus)
 				j2 = getRenderPosition(x,y).y;
 			else
 				j2 = getRenderPosition(x,y+1).y;
@@ -1837,7 +1832,7 @@ public class GameBoardold : MonoBehaviour {
 				if(forceBonus == false)
 					itemID = getRandomTileId();
 				
-				if(forceBonus == allow) {
+				if(forceBonus) {
 					itemID = getRandomBonusId();
 				}
 				
@@ -1895,7 +1890,7 @@ public class GameBoardold : MonoBehaviour {
 			
 			
 			
-			if(GenerateBackground == allow)
+			if(GenerateBackground)
 			{
 				
 				gameBoardBKG[x,y] = (GameObject)Instantiate(tileBackground, getRenderPosition(x,y), Quaternion.identity);
@@ -2020,16 +2015,15 @@ public class GameBoardold : MonoBehaviour {
 	}
 	
 	public virtual void GameUpdate() {
-		bool mustbetrue = true;
 		
 		//Player Control//
 		
 		TimeUp = false;
 		
 		//If timer is up, we need to complete the level
-		if(LevelLoading == false && gameStarted == mustbetrue)
+		if(LevelLoading == false && gameStarted)
 		{
-			if(MainGame.TimedMode == mustbetrue && TimeUp == false)
+			if(MainGame.TimedMode && TimeUp == false)
 			{
 				if(timerObject.GetTimeLeft() < 0.01f)
 				{
@@ -2046,10 +2040,10 @@ public class GameBoardold : MonoBehaviour {
 				Time.timeScale = 1;
 			
 			
-			if(gamePaused == mustbetrue)
+			if(gamePaused)
 				spriteLayers[iconLayer].UpdateTick(); //Update tick for animated sprites
 			
-			if(gameStarted == mustbetrue && gamePaused == false) {
+			if(gameStarted && gamePaused == false) {
 			
 				if(Time.deltaTime < 0.3f && levelcleared == false) { //Stop updating after a level is cleared
 					GameTime+=Time.deltaTime;
@@ -2066,7 +2060,7 @@ public class GameBoardold : MonoBehaviour {
 					TriggerSFX(StartSound);
 				}
 				
-				if(cleared == false && MainGame.TimedMode == mustbetrue)
+				if(cleared == false && MainGame.TimedMode)
 				{
 					string ts = Timer.TimeString(timerObject.GetTimeLeft() + 0.9f);
 					
@@ -2081,7 +2075,7 @@ public class GameBoardold : MonoBehaviour {
 				else
 					timeCounter.BroadcastMessage("OnSetString",string.Empty);
 
-				if(cleared == false) if(GUIChecks.FocusFree == mustbetrue) //GUI focus is free
+				if(cleared == false) if(GUIChecks.FocusFree) //GUI focus is free
 					CheckTouches();
 				
 				if(levelcleared == false && inUpdate == false) {
@@ -2093,7 +2087,7 @@ public class GameBoardold : MonoBehaviour {
 				{
 					resetIn -= Time.deltaTime;
 					if(resetIn <= 0)
-						if(levelcleared == mustbetrue)
+						if(levelcleared)
 							SetLevel(level);
 				}
 				
@@ -2130,10 +2124,9 @@ public class GameBoardold : MonoBehaviour {
 	
 	//Game touch controls
 	public virtual void CheckTouches() {
-		bool show = true;
 		Vector2 gridpos = new Vector2();
 		
-		if(Input.GetMouseButtonDown(0) == show) {
+		if(Input.GetMouseButtonDown(0)) {
 			Vector2 newTile = getGridPosition(Input.mousePosition);
 			Vector2 curGridPos;
 			
@@ -2173,7 +2166,7 @@ public class GameBoardold : MonoBehaviour {
 			}
 			
 			if(cellIsClickable((int)SelectedTile.x,(int)SelectedTile.y) == false) {
-				if(getCellActive((int)SelectedTile.x,(int)SelectedTile.y) == show && cellIsFrozen((int)SelectedTile.x,(int)SelectedTile.y) == show && holdingBonus==0)
+				if(getCellActive((int)SelectedTile.x,(int)SelectedTile.y) && cellIsFrozen((int)SelectedTile.x,(int)SelectedTile.y) && holdingBonus==0)
 					TriggerSFX(FrozenClickSound);
 				
 				SelectedTile.x = -1;
@@ -2214,7 +2207,7 @@ public class GameBoardold : MonoBehaviour {
 			holdingBonusCell.x = -1;
 		}
 		
-		if(Input.GetMouseButton(0) == show) {
+		if(Input.GetMouseButton(0)) {
 			Vector2 newTile = getGridPosition(Input.mousePosition);
 			Vector2 curGridPos;
 			
@@ -2265,9 +2258,8 @@ public class GameBoardold : MonoBehaviour {
 				Cursor.transform.position = getRenderPosition(checkingx,checkingy);
 		
 		
-		float zd = 7.1f;
 		Vector3 cursorZ = Cursor.transform.position;
-		cursorZ.z = zd;
+		cursorZ.z = 7.1f;
 		Cursor.transform.position = cursorZ;
 		
 		if(cellIsClickable((int)SelectedTile.x,(int)SelectedTile.y) && gameBoardScript[(int)SelectedTile.x,(int)SelectedTile.y])
@@ -2362,7 +2354,6 @@ public class GameBoardold : MonoBehaviour {
 	
 	public virtual IEnumerator Update2()
 	{
-		bool allow = true;
 		LastGoalCount = GoalCount;
 		
 		inUpdate = true;
@@ -2466,35 +2457,21 @@ public class GameBoardold : MonoBehaviour {
 									
 									SelectedTile.x = -100;
 									
-									int tm;
-									int tmy = tm = -1000;
-									Vector3 cp;
-									
-									Vector3 cpt = cp = Cursor.transform.position;
-									
-									float ypost;
-									cpt.x = ypost = tmy;
-									
-									Cursor.transform.position = cp = cpt;
+									Vector3 cursorPosition = Cursor.transform.position;
+									cursorPosition.x = -1000;
+									Cursor.transform.position = cursorPosition;
 									
 									
 									GameObject go = null;
 									
-									if(TimeUp == allow)
+									if(TimeUp)
 										go = (GameObject)Instantiate(TimeUpPrefab, Camera.main.transform.position, Quaternion.identity);
 									else
 										go = (GameObject)Instantiate(NoMoreMoves, Camera.main.transform.position, Quaternion.identity);
 									
-									int npos;
-									int npz = npos = 1;
-									Vector3 goo;
-									
-									Vector3 gop = goo = go.transform.position;
-									
-									float npost;
-									gop.z = npost = npz;
-									
-									go.transform.position = goo = gop;
+									Vector3 messagePosition = go.transform.position;
+									messagePosition.z = 1;
+									go.transform.position = messagePosition;
 									
 									
 									
@@ -2563,10 +2540,10 @@ public class GameBoardold : MonoBehaviour {
 				
 				checkedCells[x,y] = false;
 				if(lockedCells[x,y] == false) {
-					if(cellMoving[x,y] == allow || hasLanded[x,y] == false) {
+					if(cellMoving[x,y] || hasLanded[x,y] == false) {
 						
 						if(gameBoard[x,y] == null && lockedCells[x,y] == false) {
-							if(lockedCells[x,y+1] == allow || y == levelHeight-1) {
+							if(lockedCells[x,y+1] || y == levelHeight-1) {
 								if(!levelcleared) { 
 									anymoving = true;
 									
@@ -2638,7 +2615,7 @@ public class GameBoardold : MonoBehaviour {
 							}
 						}
 						
-						if(thisswapping == allow)
+						if(thisswapping)
 						if(SwitchingWith[x,y].x != x || SwitchingWith[x,y].y != y) {
 							
 							cellMoving[x,y] = true;
@@ -2704,12 +2681,12 @@ public class GameBoardold : MonoBehaviour {
 			}
 		}
 		
-		if(swapping == allow)
+		if(swapping)
 			anymoving = true;
 		
 		
 		
-		if(anymoving == false && anymovinglastframe == allow && swapping == false) {
+		if(anymoving == false && anymovinglastframe && swapping == false) {
 			ok = findMatchesQuick();
 			
 			
@@ -2856,7 +2833,7 @@ public class GameBoardold : MonoBehaviour {
 			
 			spriteLayers[iconLayer+1].UpdateTick(); //Locks should be synced with the lastIcecount
 			
-			if(removedIce == allow)
+			if(removedIce)
 			{
 				if(ArmourTargetID >= 0)
 					TargetText[ArmourTargetID].BroadcastMessage("OnSetValue",armourBlockCount);
@@ -2873,13 +2850,13 @@ public class GameBoardold : MonoBehaviour {
 			
 		}
 		
-		if(removedMagic == allow) {
+		if(removedMagic) {
 			TriggerSFX(ScoreMagicSound, false);
 			removedMagic = false;
 		}
 		
 		
-		if(removedLock == allow) {
+		if(removedLock) {
 			TriggerSFX(UnlockSound);
 			removedLock = false;
 			
@@ -2888,19 +2865,12 @@ public class GameBoardold : MonoBehaviour {
 		}
 		
 		
-		if(cleared == allow && levelcleared == false && anymoving == false && anymovinglastframe == false) {
+		if(cleared && levelcleared == false && anymoving == false && anymovinglastframe == false) {
 			
 			
-			int tmy;
-			int tmx = tmy = -10000;
-			
-			Vector3 cp;
-			Vector3 cpt= cp = Cursor.transform.position;
-			
-			float yp;
-			cpt.x = yp = tmx;
-			
-			Cursor.transform.position = cp = cpt;
+			Vector3 cursorPosition = Cursor.transform.position;
+			cursorPosition.x = -10000;
+			Cursor.transform.position = cursorPosition;
 			
 			
 			SelectedTile.x = -1000;
@@ -2989,7 +2959,6 @@ public class GameBoardold : MonoBehaviour {
 	}
 	
 	public virtual void clearLevel(bool GameOver) { //Clears level for some reason
-		bool mustbetrue = true;
 		
 		levelcleared = true;
 		
@@ -2998,7 +2967,7 @@ public class GameBoardold : MonoBehaviour {
 			for(int j = 0;j<levelHeight;j++)
 			{
 				if(gameBoard[i,j]) {
-					if(GameOver == mustbetrue) {
+					if(GameOver) {
 						gameBoardScript[i,j].position.x = i;
 						gameBoardScript[i,j].position.y = j;
 						gameBoard[i,j].BroadcastMessage("OnGameOver");
@@ -3032,27 +3001,13 @@ public class GameBoardold : MonoBehaviour {
 		}
 		else
 		{
-			int gop;
-			int gopy = gop = -100;
-			Vector3 l;
+			Vector3 layerPosition = spriteLayers[0].transform.position;
+			layerPosition.y = -100;
+			spriteLayers[0].transform.position = layerPosition;
 			
-			Vector3 lt = l = spriteLayers[0].transform.position;
-			
-			float yx;
-			lt.y = yx = gopy;
-			
-			spriteLayers[0].transform.position = l = lt;
-			
-			int ijk;
-			int ooo = ijk = -100;
-			
-			Vector3 cpyy;
-			Vector3 cpx = cpyy = spriteLayers[1].transform.position;
-			
-			float xx;
-			cpx.y = xx = ooo;
-			
-			spriteLayers[1].transform.position = cpyy = cpx;
+			Vector3 layer1Position = spriteLayers[1].transform.position;
+			layer1Position.y = -100;
+			spriteLayers[1].transform.position = layer1Position;
 			
 			ClearBackgroundCells(0); 
 			
@@ -3110,7 +3065,6 @@ public class GameBoardold : MonoBehaviour {
 	public virtual bool findMatchesQuick() { return findMatchesQuick(0,0,levelWidth,levelHeight); }
 	
 	public virtual bool findMatchesQuick(int fromx,int fromy,int tox,int toy) {
-		bool thisMatched = true;
 		int matches = 0;
 		int b;
 		
@@ -3130,7 +3084,7 @@ public class GameBoardold : MonoBehaviour {
 			y = fromy;
 			for( ; y < toy; y++) {
 				b = gameBoardId[x,y];
-				if(!hasLanded[x,y] || b > LAST_GEM || b == COLLECT_GEM || checkedCells[x,y] == thisMatched) b = -1;
+				if(!hasLanded[x,y] || b > LAST_GEM || b == COLLECT_GEM || checkedCells[x,y]) b = -1;
 				
 				if(b > -1) {
 					// check horizontal - we're using x left and right
@@ -3292,7 +3246,6 @@ public class GameBoardold : MonoBehaviour {
 	public virtual void ProcessRemovals(bool kill,bool removeIce) { //kill removes ice and gems, removeIce removes only ice unless kill is true;
 		
 		
-		bool mustgo = true;
 		
 		int mult = CellsMatched - 3;
 		if(mult < 1) mult = 1;
@@ -3309,7 +3262,7 @@ public class GameBoardold : MonoBehaviour {
 		for(int i = 0;i<levelWidth;i++) {
 			
 			for(int j = 0;j<levelHeight;j++) {
-				if(gameBoard[i,j] != null && hasLanded[i,j] && checkedCells[i,j] == mustgo) {
+				if(gameBoard[i,j] != null && hasLanded[i,j] && checkedCells[i,j]) {
 					
 					bool GoalToCompute = false;
 					
@@ -3330,13 +3283,13 @@ public class GameBoardold : MonoBehaviour {
 					if(	kill == false)
 						removed = script.Hit(1);
 					
-					if(kill == mustgo)
+					if(kill)
 						removed = script.Hit(100);
 					
 					if(life > 0)
 						iced = true;
 					
-					if(removed == mustgo) {
+					if(removed) {
 						
 						if(i == HintManager.HintCell.x && j == HintManager.HintCell.y)
 						{
@@ -3387,18 +3340,18 @@ public class GameBoardold : MonoBehaviour {
 						cellsremoved++;
 						
 						hasLanded[i,j] = false;
-						if(gameBoardBKG[i,j] != null) if(removeIce == mustgo) {
+						if(gameBoardBKG[i,j] != null) if(removeIce) {
 							script2 = (BasicTile3DNoAnim)gameBoardBKG[i,j].GetComponent(typeof(BasicTile3DNoAnim));
 							
 							if(kill == false)
 								iceremoved = script2.Hit(1);
 							
-							if(kill == mustgo)
+							if(kill)
 								iceremoved = script2.Hit(100);
 							
 							
 							UpdateIceLayer = true;
-							if(iceremoved == mustgo) {
+							if(iceremoved) {
 								removedIce = true;
 								script2.OnMatched();
 								
@@ -3414,7 +3367,7 @@ public class GameBoardold : MonoBehaviour {
 						// ---------------
 		
 						
-						if(ProduceEgg() == mustgo && GenerateBonus[i,j] == false && (Input.GetKey(KeyCode.LeftAlt) == false)) {
+						if(ProduceEgg() && GenerateBonus[i,j] == false && (Input.GetKey(KeyCode.LeftAlt) == false)) {
 							generateTile(i,j,COLLECT_GEM,true);
 						}
 						
@@ -3422,7 +3375,7 @@ public class GameBoardold : MonoBehaviour {
 						// OUR CHECKS FOR MORE THAN 3
 						// -------------------------
 						
-						if((GenerateBonus[i,j] == mustgo && MatchSize[i,j] > 3) || Input.GetKey(KeyCode.LeftAlt) == mustgo) //Bonus required and match is 4 or more
+						if((GenerateBonus[i,j] && MatchSize[i,j] > 3) || Input.GetKey(KeyCode.LeftAlt)) //Bonus required and match is 4 or more
 						{
 						
 							if(MatchSize[i,j] == 4)
@@ -3572,16 +3525,9 @@ public class GameBoardold : MonoBehaviour {
 			
 			SelectedTile.x = -100;
 			
-			int tm;
-			int tmy = tm = -1000;
-			Vector3 cp;
-			
-			Vector3 cpt = cp = Cursor.transform.position;
-			
-			float ypost;
-			cpt.x = ypost = tmy;
-			
-			Cursor.transform.position = cp = cpt;
+			Vector3 cursorPosition = Cursor.transform.position;
+			cursorPosition.x = -1000;
+			Cursor.transform.position = cursorPosition;
 			
 			
 			GameObject go = null;
@@ -3591,16 +3537,9 @@ public class GameBoardold : MonoBehaviour {
 			else
 				go = (GameObject)Instantiate(NoMoreMoves, Camera.main.transform.position, Quaternion.identity);
 			
-			int npos;
-			int npz = npos = 1;
-			Vector3 goo;
-			
-			Vector3 gop = goo = go.transform.position;
-			
-			float npost;
-			gop.z = npost = npz;
-			
-			go.transform.position = goo = gop;
+			Vector3 messagePosition = go.transform.position;
+			messagePosition.z = 1;
+			go.transform.position = messagePosition;
 			
 			
 			
@@ -3624,7 +3563,6 @@ public class GameBoardold : MonoBehaviour {
 	
 	public virtual void RemoveIce(int x, int y, bool DoRemoveIcecube) {
 		{
-			bool show = true;
 			
 			if(validCell(x,y)) {
 
@@ -3637,7 +3575,7 @@ public class GameBoardold : MonoBehaviour {
 					bool iceremoved = false;
 					
 					
-					if(DoRemoveIcecube == show) {
+					if(DoRemoveIcecube) {
 						iceremoved = script.Hit(1);
 						removedLock = true;
 					}
@@ -3729,7 +3667,6 @@ public class GameBoardold : MonoBehaviour {
 	public static bool EggKillAllowed = false;
 	
 	public virtual bool ActionBonus(int cellx,int celly,int bonus) {
-		bool mustgo = true;
 		
 		BonusPower = 0;
 		
@@ -3800,7 +3737,7 @@ public class GameBoardold : MonoBehaviour {
 		if((bonus == BONUS_SNOWMAN || bonus == BONUS_SNOWBALL) ) { // This is an ice bonus
 			
 			
-			if(cellIsClickable(cellx, celly) == mustgo) {
+			if(cellIsClickable(cellx, celly)) {
 				ProcessMatch((int)holdingBonusCell.x,(int)holdingBonusCell.y);
 				
 				
@@ -3854,16 +3791,9 @@ public class GameBoardold : MonoBehaviour {
 				
 				GameObject crackerGO = (GameObject)Instantiate(CrackerParticle, getRenderPosition(cellx,by+celly), Quaternion.identity);
 				
-				int sda;
-				int tm = sda = 3;
-				Vector3 cp;	
-				Vector3 lt = cp = crackerGO.transform.position;
-				
-				float yp;
-				lt.z = yp = tm;
-				
-				
-				crackerGO.transform.position = cp = lt;
+				Vector3 crackerPosition = crackerGO.transform.position;
+				crackerPosition.z = 3;
+				crackerGO.transform.position = crackerPosition;
 				
 				
 				Destroy(crackerGO,1.25f);
@@ -3900,15 +3830,9 @@ public class GameBoardold : MonoBehaviour {
 			
 			GameObject CloverGO = (GameObject)Instantiate(CloverParticle, getRenderPosition(cellx,celly), Quaternion.identity);
 
-			int fd;
-			int tm = fd = 3;
-			Vector3 cp;	
-			Vector3 lt = cp = CloverGO.transform.position;
-			
-			float yp;
-			lt.z = yp = tm;
-			
-			CloverGO.transform.position = cp = lt;
+			Vector3 cloverPosition = CloverGO.transform.position;
+			cloverPosition.z = 3;
+			CloverGO.transform.position = cloverPosition;
 			
 			Destroy(CloverGO,1.5f);
 			
@@ -3917,16 +3841,9 @@ public class GameBoardold : MonoBehaviour {
 				CloverGO = (GameObject)Instantiate(CloverParticle, getRenderPosition(cellx,celly), Quaternion.identity);
 				CloverGO.transform.Rotate(new Vector3(0,0,45));
 			
-				int sdf;
-				int asdf = sdf = (int)3;
-				Vector3 cpyy;
-				
-				Vector3 lle = cpyy = CloverGO.transform.position;
-				
-				float npy;
-				lle.z = npy = (int)asdf;
-				
-				CloverGO.transform.position = cpyy = lle;
+				Vector3 rotatedCloverPosition = CloverGO.transform.position;
+				rotatedCloverPosition.z = 3;
+				CloverGO.transform.position = rotatedCloverPosition;
 				
 				Destroy(CloverGO,1.5f);
 			}
@@ -3956,16 +3873,9 @@ public class GameBoardold : MonoBehaviour {
 				}
 				GameObject CrackerGO = (GameObject)Instantiate(LightningParticle, getRenderPosition(cellx+bx,celly), Quaternion.identity);
 				
-				int sdx;
-				int tmy = sdx = 3;
-				Vector3 cpy;
-				
-				Vector3 ltt = cpy = CrackerGO.transform.position;
-				
-				float nx;
-				ltt.z = nx = tmy;
-				
-				CrackerGO.transform.position = cpy = ltt;
+				Vector3 crackerPosition = CrackerGO.transform.position;
+				crackerPosition.z = 3;
+				CrackerGO.transform.position = crackerPosition;
 				
 				Destroy(CrackerGO,0.75f);
 				
@@ -4019,7 +3929,7 @@ public class GameBoardold : MonoBehaviour {
 			
 		}
 		
-		if(actionUsed == mustgo) if(BonusPower > 0)
+		if(actionUsed) if(BonusPower > 0)
 			MagicCount = 0;
 		
 		return actionUsed;
