@@ -10,7 +10,6 @@ namespace Boo.Lang.Runtime
         static string Text(object o) => Convert.ToString(o, CultureInfo.InvariantCulture);
         public static string op_Addition(string lhs, string rhs) => lhs + rhs;
         public static string op_Addition(string lhs, object rhs) => lhs + Text(rhs);
-        public static string op_Addition(object lhs, string rhs) => Text(lhs) + rhs;
     }
 }
 

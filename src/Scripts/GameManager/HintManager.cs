@@ -153,8 +153,8 @@ public class HintManager:MonoBehaviour
 
             if(!Globals.isTablet)
             {
-                float sclc = GameBoard.icon3DWidth/RootObject.transform.localScale.x;
-                RootObject.transform.localScale = RootObject.transform.localScale/sclc;
+                float shrink = GameBoard.icon3DWidth/RootObject.transform.localScale.x;
+                RootObject.transform.localScale = RootObject.transform.localScale/shrink;
                 if(HintBox.transform.position.y>0.75f) 
                 {
                     HintBox.transform.position = new Vector3(HintBox.transform.position.x, HintBox.transform.position.y-0.5f, HintBox.transform.position.z);
