@@ -1,5 +1,5 @@
-// Stand-in for the Boo and UnityScript runtimes (Boo.Lang.dll, UnityScript.Lang.dll) that the decompiled
-// UnityScript files call: string concatenation and parseInt.
+// Stand-in for the Boo and UnityScript runtimes (Boo.Lang.dll, UnityScript.Lang.dll) that the
+// scripts written in UnityScript style call: string concatenation and parseInt.
 using System;
 using System.Globalization;
 
